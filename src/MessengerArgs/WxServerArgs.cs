@@ -1,0 +1,15 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace PDFConverter.MessengerArgs
+{
+    /// <summary>
+    /// Message with no payload; only its type matters.
+    /// </summary>
+    class WxServerArgs
+    {
+        public WxServerArgs()
+        {
+
+        }
+    }
+}

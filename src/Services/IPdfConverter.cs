@@ -1,0 +1,16 @@
+using PDFConverter.Models;
+
+namespace PDFConverter.Services
+{
+    /// <summary>
+    /// One implementation per conversion direction; ConvertAsync returns false on failure and
+    /// throws OperationCanceledException on cancel.
+    /// </summary>
+    public interface IPdfConverter
+    {
+        Task<bool> ConvertAsync(ConversionTask task, IProgress<int>? progress = null, CancellationToken cancellationToken = default);
+        string[] SupportedInputExtensions { get; }
+        string OutputExtension { get; }
+        ConversionType ConversionType { get; }
+    }
+}
