@@ -40,6 +40,13 @@ namespace PDFConverter.Behaviors
         }
        
 
+        protected override void OnAttached()
+        {
+            base.OnAttached();
+            base.AssociatedObject.CanUndoChanged += AssociatedObject_CanUndoChanged;
+            base.AssociatedObject.CanRedoChanged += AssociatedObject_CanRedoChanged;
+        }
+
         protected override void OnDetaching()
         {
             base.AssociatedObject.CanUndoChanged -= AssociatedObject_CanUndoChanged;
