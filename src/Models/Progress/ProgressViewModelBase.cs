@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using CommonLibrary.Macro;
 using PDFConverter.API;
 using PDFConverter.Enums;
 using PDFConverter.Helper;

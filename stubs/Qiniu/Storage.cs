@@ -1,0 +1,191 @@
+// Stand-in for the outside library Qiniu (see Util.cs): upload settings, put policy, uploaders and
+// download links. The storage service can't be had, so every upload checks what it can here (file,
+// token) and then returns a failed result (Code -1) without sending anything; the links and the
+// resume record's name are built for real.
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+using Newtonsoft.Json;
+using Qiniu.Http;
+using Qiniu.Util;
+
+namespace Qiniu.Storage
+{
+    /// <summary>
+    /// The service's region, named by its id.
+    /// </summary>
+    public class Zone
+    {
+        private Zone(string regionId)
+        {
+            RegionId = regionId;
+        }
+
+        public static Zone ZONE_CN_East { get; } = new Zone("z0");
+
+        public static Zone ZONE_AS_Singapore { get; } = new Zone("as0");
+
+        public string RegionId { get; }
+    }
+
+    /// <summary>
+    /// Size of one piece of a resumable upload, in bytes.
+    /// </summary>
+    public enum ChunkUnit
+    {
+        U512K = 512 * 1024,
+    }
+
+    public class Config
+    {
+        public Zone Zone { get; set; } = Zone.ZONE_CN_East;
+
+        public bool UseHttps { get; set; }
+
+        public bool UseCdnDomains { get; set; }
+
+        public ChunkUnit ChunkSize { get; set; } = ChunkUnit.U512K;
+    }
+
+    public delegate void UploadProgressHandler(long uploadedBytes, long totalBytes);
+
+    public class PutExtra
+    {
+        public UploadProgressHandler ProgressHandler { get; set; }
+
+        public int MaxRetryTimes { get; set; } = 3;
+
+        /// <summary>
+        /// The file that keeps how far a resumable upload came.
+        /// </summary>
+        public string ResumeRecordFile { get; set; }
+    }
+
+    [JsonObject(MemberSerialization.OptIn)]
+    public class PutPolicy
+    {
+        /// <summary>
+        /// "bucket" or "bucket:key".
+        /// </summary>
+        [JsonProperty("scope")]
+        public string Scope { get; set; }
+
+        /// <summary>
+        /// Unix time in seconds after which the token is refused.
+        /// </summary>
+        [JsonProperty("deadline")]
+        public long Deadline { get; set; }
+
+        [JsonProperty("deleteAfterDays", NullValueHandling = NullValueHandling.Ignore)]
+        public int? DeleteAfterDays { get; set; }
+
+        /// <summary>
+        /// The token stays good for expireInSeconds from now.
+        /// </summary>
+        public void SetExpires(int expireInSeconds)
+        {
+            Deadline = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + expireInSeconds;
+        }
+
+        public string ToJsonString()
+        {
+            return JsonConvert.SerializeObject(this);
+        }
+    }
+
+    internal static class Upload
+    {
+        internal const string Unreachable = "The storage service cannot be reached from here; nothing was uploaded.";
+
+        internal static HttpResult Check(string filePath, string token)
+        {
+            if (filePath != null && !File.Exists(filePath))
+                return HttpResult.NoAnswer("File not found: " + filePath);
+            return Check(token);
+        }
+
+        internal static HttpResult Check(string token)
+        {
+            // An upload token is "accessKey:signature:policy".
+            if (string.IsNullOrEmpty(token) || token.Split(':').Length != 3)
+                return HttpResult.NoAnswer("Invalid upload token.");
+            return HttpResult.NoAnswer(Unreachable);
+        }
+    }
+
+    public class FormUploader
+    {
+        private readonly Config _config;
+
+        public FormUploader(Config config)
+        {
+            _config = config;
+        }
+
+        public HttpResult UploadFile(string localFile, string key, string token, PutExtra extra)
+        {
+            return Upload.Check(localFile, token);
+        }
+    }
+
+    public class ResumableUploader
+    {
+        private readonly Config _config;
+
+        public ResumableUploader(Config config)
+        {
+            _config = config;
+        }
+
+        public HttpResult UploadFile(string localFile, string key, string token, PutExtra extra)
+        {
+            return Upload.Check(localFile, token);
+        }
+
+        public HttpResult UploadStream(Stream stream, string key, string token, PutExtra extra)
+        {
+            if (stream == null || !stream.CanRead)
+                return HttpResult.NoAnswer("The stream cannot be read.");
+            return Upload.Check(token);
+        }
+    }
+
+    public static class ResumeHelper
+    {
+        /// <summary>
+        /// The resume record for uploading filePath under key: a file in the temp folder named
+        /// from both, so the same upload finds the same record.
+        /// </summary>
+        public static string GetDefaultRecordKey(string filePath, string key)
+        {
+            using (var md5 = MD5.Create())
+            {
+                byte[] hash = md5.ComputeHash(Encoding.UTF8.GetBytes(filePath + ":" + key));
+                return Path.Combine(Path.GetTempPath(), "qiniu_" + BitConverter.ToString(hash).Replace("-", "").ToLowerInvariant());
+            }
+        }
+    }
+
+    public static class DownloadManager
+    {
+        /// <summary>
+        /// The link to key in a public bucket served at domain.
+        /// </summary>
+        public static string CreatePublishUrl(string domain, string key)
+        {
+            return domain.TrimEnd('/') + "/" + Uri.EscapeDataString(key).Replace("%2F", "/");
+        }
+
+        /// <summary>
+        /// The signed link to key in a private bucket, good for expireInSeconds from now.
+        /// </summary>
+        public static string CreatePrivateUrl(Mac mac, string domain, string key, int expireInSeconds)
+        {
+            string url = CreatePublishUrl(domain, key);
+            long deadline = DateTimeOffset.UtcNow.ToUnixTimeSeconds() + expireInSeconds;
+            url += (url.Contains("?") ? "&e=" : "?e=") + deadline;
+            return url + "&token=" + mac.Sign(Encoding.UTF8.GetBytes(url));
+        }
+    }
+}
