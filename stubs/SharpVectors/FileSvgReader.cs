@@ -47,7 +47,7 @@ namespace SharpVectors.Converters
         public bool IsEmbedded { get; }
 
         /// <summary>
-        /// The drawing of the SVG file, frozen; null when the file is not a readable SVG.
+        /// The drawing of the SVG file, frozen where it can be; null when the file is not a readable SVG.
         /// </summary>
         public DrawingGroup Read(string svgFileName)
         {
@@ -74,7 +74,8 @@ namespace SharpVectors.Converters
                 Drawing drawing = RenderSvg(root, new Dictionary<string, string>(), isRoot: true);
                 if (drawing != null)
                     result.Children.Add(drawing);
-                result.Freeze();
+                if (result.CanFreeze)
+                    result.Freeze();
                 return result;
             }
             catch (Exception ex) when (ex is XmlException || ex is FormatException)
