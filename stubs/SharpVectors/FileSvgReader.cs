@@ -34,6 +34,8 @@ namespace SharpVectors.Converters
         private readonly WpfDrawingSettings _settings;
         private readonly Dictionary<string, XElement> _ids = new Dictionary<string, XElement>();
         private string _baseDirectory;
+        private int _useDepth;
+        private const int MaxUseDepth = 32;
 
         public FileSvgReader(WpfDrawingSettings settings, bool isEmbedded)
         {
@@ -196,16 +198,25 @@ namespace SharpVectors.Converters
         private Drawing RenderUse(XElement use, Dictionary<string, string> style)
         {
             XElement target = Reference(Href(use));
-            if (target == null || target == use || target.AncestorsAndSelf().Contains(use))
+            // A use inside what it refers to, or a chain of uses that comes back, is drawn no deeper.
+            if (target == null || use.AncestorsAndSelf().Contains(target) || _useDepth >= MaxUseDepth)
                 return null;
             var group = new DrawingGroup();
-            if (target.Name == Svg + "symbol")
-                RenderChildren(target, Cascade(target, style), group);
-            else
+            _useDepth++;
+            try
             {
-                Drawing drawing = Render(target, style);
-                if (drawing != null)
-                    group.Children.Add(drawing);
+                if (target.Name == Svg + "symbol")
+                    RenderChildren(target, Cascade(target, style), group);
+                else
+                {
+                    Drawing drawing = Render(target, style);
+                    if (drawing != null)
+                        group.Children.Add(drawing);
+                }
+            }
+            finally
+            {
+                _useDepth--;
             }
             double x = Length(use, "x", 0), y = Length(use, "y", 0);
             if (x != 0 || y != 0)
@@ -340,7 +351,8 @@ namespace SharpVectors.Converters
                 pen.StartLineCap = pen.EndLineCap = pen.DashCap = cap;
                 string join = Get(style, "stroke-linejoin");
                 pen.LineJoin = join == "round" ? PenLineJoin.Round : join == "bevel" ? PenLineJoin.Bevel : PenLineJoin.Miter;
-                double[] dashes = Numbers(Get(style, "stroke-dasharray")).Select(n => ParseLength(n, 0) / strokeWidth).ToArray();
+                string dashArray = Get(style, "stroke-dasharray");
+                double[] dashes = dashArray == "none" ? new double[0] : Numbers(dashArray).Select(n => ParseLength(n, 0) / strokeWidth).ToArray();
                 if (dashes.Length > 0 && dashes.Any(d => d > 0))
                     pen.DashStyle = new DashStyle(dashes.Length % 2 == 0 ? dashes : dashes.Concat(dashes), 0);
             }
@@ -603,9 +615,12 @@ namespace SharpVectors.Converters
             return userSpace ? ParseLength(text, fallback) : Fraction(text, fallback);
         }
 
+        /// <summary>
+        /// A length attribute; of a list (as tspan x="1 2 3" gives), the first.
+        /// </summary>
         private static double Length(XElement element, string name, double fallback)
         {
-            return ParseLength((string)element.Attribute(name), fallback);
+            return ParseLength(Numbers((string)element.Attribute(name)).FirstOrDefault(), fallback);
         }
 
         /// <summary>
