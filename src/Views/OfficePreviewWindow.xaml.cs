@@ -18,6 +18,7 @@ namespace PDFConverter.Views
         {
             this.InitializeComponent();
             this.DataContext = new OfficePreviewViewModel(this, convertTaskModel);
+            Loaded += (sender, e) => (DataContext as OfficePreviewViewModel)?.LoadedCommand.Execute(null);
 
 
             // Owner must be set before the window is shown, or CenterOwner has no window to centre
