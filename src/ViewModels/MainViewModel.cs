@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using PDFConverter.Enums;
+using PDFConverter.Helper;
 using PDFConverter.Qiniu;
 using System;
 using System.IO;
@@ -61,10 +62,10 @@ namespace PDFConverter.ViewModels
         public RelayCommand<object> SelectPageCmd { get; }
 
         /// <summary>
-        /// File that keeps the free-use count between runs.
+        /// Keeps the free-use count between runs.
         /// </summary>
-        public string UseCountFilePath { get; set; } = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PDFConverter", "UseCount.dat");
+        public UseCountFile UseCounts { get; set; } = new UseCountFile(Path.Combine(
+            Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "PDFConverter", "UseCount.dat"));
 
         public MainViewModel()
         {
@@ -80,33 +81,12 @@ namespace PDFConverter.ViewModels
         /// </summary>
         public int GetUseCount()
         {
-            try
-            {
-                if (File.Exists(UseCountFilePath) && int.TryParse(File.ReadAllText(UseCountFilePath).Trim(), out int count) && count > 0)
-                    return count;
-            }
-            catch (IOException)
-            {
-            }
-            catch (UnauthorizedAccessException)
-            {
-            }
-            return 0;
+            return UseCounts.Get();
         }
 
         public void SetUseCount(int count)
         {
-            try
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(UseCountFilePath));
-                File.WriteAllText(UseCountFilePath, Math.Max(0, count).ToString());
-            }
-            catch (IOException)
-            {
-            }
-            catch (UnauthorizedAccessException)
-            {
-            }
+            UseCounts.Set(count);
         }
 
         /// <summary>
