@@ -8,6 +8,7 @@ using iTextSharp.text.pdf;
 using PDFConverter.Models.OtherView;
 using PDFConverter.Models.OtherView.Execution;
 using PdfiumViewer;
+using PdfDocument = PdfiumViewer.PdfDocument;
 
 namespace PDFConverter.Services.OtherView.Conversion;
 
@@ -170,7 +171,10 @@ public sealed class PdfToImagePdfConversionExecutor
             {
                 cancellationToken.ThrowIfCancellationRequested();
 
-                var image = Image.GetInstance(pageImage, ImageFormat.Jpeg);
+                // The served iTextSharp port takes encoded image bytes, so the page is JPEG-encoded first.
+                using var jpegStream = new MemoryStream();
+                pageImage.Save(jpegStream, ImageFormat.Jpeg);
+                var image = Image.GetInstance(jpegStream.ToArray());
                 image.SetAbsolutePosition(ZeroPageMargin, ZeroPageMargin);
                 // The raster is stretched to the page's point size, so the output keeps the source
                 // page dimensions whatever the DPI.

@@ -101,7 +101,7 @@ public sealed class TxtToPdfConversionExecutor
             var encoding = DetectTextEncoding(request.SourcePath, progress, cancellationToken);
             // Font and encoding are resolved before the output is opened, so a missing font fails
             // without creating a file.
-            var font = new Font(CreateEmbeddedBaseFont(), DefaultFontSize, Font.NORMAL, BaseColor.BLACK);
+            var font = new Font(CreateEmbeddedBaseFont(), DefaultFontSize, Font.NORMAL, BaseColor.Black);
             // CreateNew throws if the output already exists, so an existing file is never
             // overwritten. The path is expected to be unique from the resolver.
             using (var outputStream = new FileStream(

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows;
@@ -225,7 +226,7 @@ namespace PDFConverter.Services.OtherView.Conversion.TextOutline
 				return;
 			}
 
-			using XImage image = XImage.FromBitmapSource(bitmapSource);
+			using XImage image = CreateXImage(bitmapSource);
 			graphics.DrawImage(image, rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
 		}
 
@@ -273,7 +274,7 @@ namespace PDFConverter.Services.OtherView.Conversion.TextOutline
 			FormatConvertedBitmap opaque = new (background, PixelFormats.Bgr24, null, 0.0);
 			opaque.Freeze();
 
-			using XImage image = XImage.FromBitmapSource(opaque);
+			using XImage image = CreateXImage(opaque);
 			graphics.DrawImage(image, rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
 		}
 
@@ -290,8 +291,91 @@ namespace PDFConverter.Services.OtherView.Conversion.TextOutline
 					: XFillMode.Winding,
 			};
 
-			path.Internals.WpfPath.AddGeometry(pathGeometry);
+			AddGeometry(path, pathGeometry);
 			return path;
+		}
+
+		/// <summary>
+		/// The served PDFsharp build has no WPF path inside XGraphicsPath: lines and cubic curves
+		/// are copied as they are, any other segment (arcs, quadratic curves) as its flattened lines.
+		/// </summary>
+		static void AddGeometry(XGraphicsPath path, PathGeometry pathGeometry)
+		{
+			foreach (PathFigure figure in pathGeometry.Figures)
+			{
+				path.StartFigure();
+				Point current = figure.StartPoint;
+				foreach (PathSegment segment in figure.Segments)
+				{
+					switch (segment)
+					{
+						case LineSegment line:
+							path.AddLine(current.X, current.Y, line.Point.X, line.Point.Y);
+							current = line.Point;
+							break;
+						case PolyLineSegment polyLine:
+							foreach (Point point in polyLine.Points)
+							{
+								path.AddLine(current.X, current.Y, point.X, point.Y);
+								current = point;
+							}
+
+							break;
+						case BezierSegment bezier:
+							path.AddBezier(current.X, current.Y, bezier.Point1.X, bezier.Point1.Y, bezier.Point2.X, bezier.Point2.Y, bezier.Point3.X, bezier.Point3.Y);
+							current = bezier.Point3;
+							break;
+						case PolyBezierSegment polyBezier:
+							for (int index = 0; index + 2 < polyBezier.Points.Count; index += 3)
+							{
+								Point first = polyBezier.Points[index];
+								Point second = polyBezier.Points[index + 1];
+								Point end = polyBezier.Points[index + 2];
+								path.AddBezier(current.X, current.Y, first.X, first.Y, second.X, second.Y, end.X, end.Y);
+								current = end;
+							}
+
+							break;
+						default:
+							PathGeometry flattened = new PathGeometry(new[] { new PathFigure(current, new[] { segment.Clone() }, false) })
+								.GetFlattenedPathGeometry();
+							foreach (PathFigure flatFigure in flattened.Figures)
+							{
+								foreach (PathSegment flatSegment in flatFigure.Segments)
+								{
+									IEnumerable<Point> points = flatSegment is PolyLineSegment flatPolyLine
+										? flatPolyLine.Points
+										: flatSegment is LineSegment flatLine ? new[] { flatLine.Point } : Array.Empty<Point>();
+									foreach (Point point in points)
+									{
+										path.AddLine(current.X, current.Y, point.X, point.Y);
+										current = point;
+									}
+								}
+							}
+
+							break;
+					}
+				}
+
+				if (figure.IsClosed)
+				{
+					path.CloseFigure();
+				}
+			}
+		}
+
+		/// <summary>
+		/// The served PDFsharp build reads images from streams, so the bitmap goes in as PNG.
+		/// </summary>
+		static XImage CreateXImage(BitmapSource bitmapSource)
+		{
+			PngBitmapEncoder encoder = new ();
+			encoder.Frames.Add(BitmapFrame.Create(bitmapSource));
+			MemoryStream stream = new ();
+			encoder.Save(stream);
+			stream.Position = 0;
+			return XImage.FromStream(stream);
 		}
 
 		/// <summary>
@@ -335,8 +419,8 @@ namespace PDFConverter.Services.OtherView.Conversion.TextOutline
 					linearGradientBrush.MappingMode);
 				double gradientOpacity = inheritedOpacity * linearGradientBrush.Opacity;
 				result = new XLinearGradientBrush(
-					startPoint,
-					endPoint,
+					new XPoint(startPoint.X, startPoint.Y),
+					new XPoint(endPoint.X, endPoint.Y),
 					CreateColor(startStop.Color, gradientOpacity),
 					CreateColor(endStop.Color, gradientOpacity));
 				return true;
@@ -499,7 +583,7 @@ namespace PDFConverter.Services.OtherView.Conversion.TextOutline
 			bitmap.Render(visual);
 			bitmap.Freeze();
 
-			using XImage image = XImage.FromBitmapSource(bitmap);
+			using XImage image = CreateXImage(bitmap);
 			graphics.DrawImage(image, bounds.X, bounds.Y, bounds.Width, bounds.Height);
 		}
 
