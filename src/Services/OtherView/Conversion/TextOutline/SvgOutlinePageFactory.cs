@@ -1,12 +1,17 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text;
 using UglyToad.PdfPig;
 using UglyToad.PdfPig.Content;
 using UglyToad.PdfPig.Core;
 using UglyToad.PdfPig.Filters;
+using UglyToad.PdfPig.Fonts;
+using UglyToad.PdfPig.Fonts.TrueType;
+using UglyToad.PdfPig.Fonts.TrueType.Parser;
 using UglyToad.PdfPig.Geometry;
 using UglyToad.PdfPig.Graphics;
 using UglyToad.PdfPig.Graphics.Colors;
@@ -80,6 +85,87 @@ namespace PDFConverter.Services.OtherView.Conversion.TextOutline
 				initialMatrix,
 				ParsingOptions);
 			return processor.Process(pageNumber, operations);
+		}
+	}
+
+	/// <summary>
+	/// Outlines for fonts the PDF does not embed (the standard 14 fonts and the like), taken from
+	/// the installed font with the same metrics: Helvetica from Arial, Times from Times New Roman,
+	/// Courier from Courier New; SimHei covers characters those fonts lack.
+	/// </summary>
+	internal static class SystemFontGlyphs
+	{
+		static readonly ConcurrentDictionary<string, TrueTypeFont?> LoadedFonts = new (StringComparer.OrdinalIgnoreCase);
+
+		public static bool TryGetNormalisedPath(string? fontName, string unicode, out IReadOnlyList<PdfSubpath> path)
+		{
+			path = Array.Empty<PdfSubpath>();
+			if (string.IsNullOrEmpty(unicode))
+			{
+				return false;
+			}
+
+			int codePoint = char.ConvertToUtf32(unicode, 0);
+			foreach (string fileName in GetCandidateFileNames(fontName ?? string.Empty))
+			{
+				TrueTypeFont? systemFont = LoadedFonts.GetOrAdd(fileName, LoadFont);
+				int glyphIndex = systemFont?.WindowsUnicodeCMap?.CharacterCodeToGlyphIndex(codePoint) ?? 0;
+				if (systemFont is null
+					|| glyphIndex == 0
+					|| !systemFont.TryGetPath(codePoint, _ => glyphIndex, out IReadOnlyList<PdfSubpath> fontUnitsPath))
+				{
+					continue;
+				}
+
+				// Font units to the 1-unit em square that TryGetNormalisedPath gives.
+				double scale = 1.0 / systemFont.GetUnitsPerEm();
+				TransformationMatrix toEm = TransformationMatrix.FromValues(scale, 0, 0, scale, 0, 0);
+				path = fontUnitsPath.Select(subpath => toEm.Transform(subpath)).ToArray();
+				return true;
+			}
+
+			return false;
+		}
+
+		/// <summary>
+		/// For example, "Helvetica-BoldOblique" gives arialbi.ttf, arial.ttf, simhei.ttf.
+		/// </summary>
+		static IEnumerable<string> GetCandidateFileNames(string fontName)
+		{
+			string family = fontName.IndexOf("Courier", StringComparison.OrdinalIgnoreCase) >= 0 ? "cour"
+				: fontName.IndexOf("Times", StringComparison.OrdinalIgnoreCase) >= 0 ? "times"
+				: fontName.IndexOf("Symbol", StringComparison.OrdinalIgnoreCase) >= 0 ? "symbol"
+				: "arial";
+			bool bold = fontName.IndexOf("Bold", StringComparison.OrdinalIgnoreCase) >= 0;
+			bool italic = fontName.IndexOf("Italic", StringComparison.OrdinalIgnoreCase) >= 0
+				|| fontName.IndexOf("Oblique", StringComparison.OrdinalIgnoreCase) >= 0;
+			string style = bold && italic ? "bi" : bold ? "bd" : italic ? "i" : string.Empty;
+			if (style.Length > 0 && family != "symbol")
+			{
+				yield return family + style + ".ttf";
+			}
+
+			yield return family + ".ttf";
+			yield return "simhei.ttf";
+		}
+
+		static TrueTypeFont? LoadFont(string fileName)
+		{
+			string fontPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Fonts), fileName);
+			if (!File.Exists(fontPath))
+			{
+				return null;
+			}
+
+			try
+			{
+				return TrueTypeFontParser.Parse(new TrueTypeDataBytes(File.ReadAllBytes(fontPath)));
+			}
+			catch (Exception exception) when (exception is IOException || exception is InvalidOperationException || exception is InvalidFontFormatException)
+			{
+				// An unreadable font is skipped like a missing one.
+				return null;
+			}
 		}
 	}
 
@@ -178,7 +264,8 @@ namespace PDFConverter.Services.OtherView.Conversion.TextOutline
 				return;
 			}
 
-			if (!font.TryGetNormalisedPath(code, out IReadOnlyList<PdfSubpath> glyphPath))
+			if (!font.TryGetNormalisedPath(code, out IReadOnlyList<PdfSubpath> glyphPath)
+				&& !SystemFontGlyphs.TryGetNormalisedPath(font.Name?.Data, unicode, out glyphPath))
 			{
 				// A blank character draws nothing; any other glyph without an outline would stay text.
 				if (string.IsNullOrWhiteSpace(unicode))
