@@ -12,6 +12,16 @@ namespace PDFConverter.Tests
     {
         private static readonly string ToolDir = AppDomain.CurrentDomain.BaseDirectory;
 
+        // The tool's Md5Helper.GetMD5: MD5 of the default code page's bytes, lowercase hex. Computed here because a type
+        // of the tool would load the WPF program's PDFConverter.dll instead (assembly names ignore case).
+        private static string Md5Of(string s)
+        {
+            using (var md5 = System.Security.Cryptography.MD5.Create())
+            {
+                return string.Concat(md5.ComputeHash(System.Text.Encoding.Default.GetBytes(s)).Select(b => b.ToString("x2")));
+            }
+        }
+
         private static void RunTool(params string[] args)
         {
             var exe = Path.Combine(ToolDir, "PdfConverter.exe");
@@ -41,7 +51,7 @@ namespace PDFConverter.Tests
             {
                 RunTool(pdf);
 
-                var id = PdfConverter.Md5Helper.GetMD5(pdf);
+                var id = Md5Of(pdf);
                 var dat = Path.Combine(ToolDir, "reportMessage", id + ".dat");
                 var json = JObject.Parse(File.ReadAllText(dat));
                 Assert.Equal(id, (string)json["FileId"]);
@@ -66,7 +76,7 @@ namespace PDFConverter.Tests
             RunTool(missing);
 
             Assert.Equal(before, Directory.GetFileSystemEntries(ToolDir, "*", SearchOption.AllDirectories).Length);
-            Assert.False(File.Exists(Path.Combine(ToolDir, "reportMessage", PdfConverter.Md5Helper.GetMD5(missing) + ".dat")));
+            Assert.False(File.Exists(Path.Combine(ToolDir, "reportMessage", Md5Of(missing) + ".dat")));
         }
     }
 }

@@ -8,6 +8,7 @@ using iTextSharp.text.pdf;
 using PDFConverter.Models.OtherView;
 using PDFConverter.Models.OtherView.Execution;
 using PdfiumViewer;
+using PdfDocument = PdfiumViewer.PdfDocument;
 
 namespace PDFConverter.Services.OtherView.Conversion;
 
