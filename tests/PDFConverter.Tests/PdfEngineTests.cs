@@ -60,14 +60,19 @@ namespace PDFConverter.Tests
             string saved = TestPdf.TempPath(".pdf");
             using (var doc = PdfDocument.Load(TestPdf.Write(TestPdf.TempPath(".pdf"))))
             {
+                // As the editor saves: Creator and Producer set, the current page released first.
                 doc.Pages[0].Rotation = PageRotate.Rotate90;
-                doc.Pages[0].Dispose();
+                doc.Creator = "PDFConverter";
+                doc.Producer = "PDFConverter";
+                doc.Pages.CurrentPage.Dispose();
                 doc.Save(saved, SaveFlags.NO_INCREMENTAL | SaveFlags.INCREMENTAL | SaveFlags.REMOVE_SECURITY);
             }
             using (var doc = PdfDocument.Load(new FileStream(saved, FileMode.Open, FileAccess.Read, FileShare.Read | FileShare.Delete), new PdfForms(), null, false))
             {
                 Assert.Equal(PageRotate.Rotate90, doc.Pages[0].Rotation);
                 Assert.Equal(792f, doc.Pages[0].Width, 1);
+                Assert.Equal("PDFConverter", doc.Creator);
+                Assert.Equal("PDFConverter", doc.Producer);
 
                 // FullScreenReadingWindow's copy: saved into memory and loaded from the stream's end position.
                 var ms = new MemoryStream();

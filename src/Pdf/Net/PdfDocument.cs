@@ -17,6 +17,8 @@ public class PdfDocument : IDisposable
     private IntPtr _data;
     private Stream _stream;
     private ReadOnlyList<PdfBookmark> _bookmarks;
+    private string _creator;
+    private string _producer;
 
     private PdfDocument(IntPtr handle, IntPtr data, Stream stream, PdfForms forms)
     {
@@ -56,9 +58,19 @@ public class PdfDocument : IDisposable
 
     public string Title => GetMetaText("Title");
 
-    public string Creator => GetMetaText("Creator");
+    /// <summary>The document information's Creator; a value set here is written by the next Save.</summary>
+    public string Creator
+    {
+        get => _creator ?? GetMetaText("Creator");
+        set => _creator = value;
+    }
 
-    public string Producer => GetMetaText("Producer");
+    /// <summary>The document information's Producer; a value set here is written by the next Save.</summary>
+    public string Producer
+    {
+        get => _producer ?? GetMetaText("Producer");
+        set => _producer = value;
+    }
 
     public static PdfDocument Load(string path, PdfForms forms = null, string password = null)
     {
@@ -118,7 +130,38 @@ public class PdfDocument : IDisposable
         Save(file, flags, version);
     }
 
+    /// <summary>
+    /// Writes a copy of the document to a stream. A Creator or Producer set on the document is added as an incremental
+    /// update of the document information, unless the copy stays encrypted (its strings would need the document's key).
+    /// </summary>
     public void Save(Stream stream, SaveFlags flags, int version = 0)
+    {
+        bool encrypted;
+        lock (PdfCommon.SyncRoot)
+        {
+            ThrowIfDisposed();
+            encrypted = Pdfium.FPDF_GetSecurityHandlerRevision(Handle) != -1 && flags != SaveFlags.Remove;
+        }
+        if ((_creator == null && _producer == null) || encrypted)
+        {
+            WriteCopy(stream, flags, version);
+            return;
+        }
+        var info = new Dictionary<string, string>();
+        foreach (string key in new[] { "Title", "Author", "Subject", "Keywords", "Creator", "Producer", "CreationDate", "ModDate" })
+        {
+            info[key] = GetMetaText(key);
+        }
+        info["Creator"] = Creator;
+        info["Producer"] = Producer;
+        using var copy = new MemoryStream();
+        WriteCopy(copy, flags, version);
+        byte[] bytes = PdfInfoUpdate.Append(copy.ToArray(), info);
+        stream.Write(bytes, 0, bytes.Length);
+        stream.Flush();
+    }
+
+    private void WriteCopy(Stream stream, SaveFlags flags, int version)
     {
         byte[] chunk = new byte[0];
         var writer = new Pdfium.FPDF_FILEWRITE

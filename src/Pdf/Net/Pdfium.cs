@@ -39,6 +39,7 @@ internal static class Pdfium
     [DllImport(Lib, CallingConvention = Conv)] public static extern void FPDF_CloseDocument(IntPtr document);
     [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDF_GetPageCount(IntPtr document);
     [DllImport(Lib, CallingConvention = Conv)] public static extern UIntPtr FPDF_GetMetaText(IntPtr document, [MarshalAs(UnmanagedType.LPStr)] string tag, byte[] buffer, UIntPtr buflen);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDF_GetSecurityHandlerRevision(IntPtr document);
     [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDF_SaveAsCopy(IntPtr document, ref FPDF_FILEWRITE fileWrite, UIntPtr flags);
     [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDF_SaveWithVersion(IntPtr document, ref FPDF_FILEWRITE fileWrite, UIntPtr flags, int fileVersion);
 
