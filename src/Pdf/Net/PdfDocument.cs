@@ -72,9 +72,11 @@ public class PdfDocument : IDisposable
         set => _producer = value;
     }
 
+    /// <summary>Reads the file and closes it again: the document works on its copy in memory.</summary>
     public static PdfDocument Load(string path, PdfForms forms = null, string password = null)
     {
-        return Load(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read), forms, password, false);
+        using var file = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.Read);
+        return Load(file, forms, password, true);
     }
 
     /// <summary>
