@@ -42,10 +42,6 @@ public struct FS_RECTF
         this.right = right;
         this.bottom = bottom;
     }
-
-    public float Width => right - left;
-
-    public float Height => top - bottom;
 }
 
 /// <summary>

@@ -37,11 +37,11 @@ public class PdfBitmap : IDisposable
 
     public int Height { get; }
 
-    public int Stride { get; }
+    internal int Stride { get; }
 
-    public IntPtr Scan0 { get; }
+    internal IntPtr Scan0 { get; }
 
-    public BitmapFormats Format { get; }
+    internal BitmapFormats Format { get; }
 
     /// <summary>The pixels as a GDI+ bitmap (no copy); valid until the PdfBitmap is disposed.</summary>
     public Bitmap Image

@@ -12,7 +12,7 @@ public static class PdfCommon
 {
     internal static readonly object SyncRoot = new object();
 
-    public static bool IsInitialized { get; private set; }
+    internal static bool IsInitialized { get; private set; }
 
     /// <summary>
     /// Loads the native library and initialises PDFium; later calls do nothing. PDFium itself takes no licence key, so

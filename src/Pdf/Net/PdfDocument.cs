@@ -56,8 +56,6 @@ public class PdfDocument : IDisposable
         }
     }
 
-    public string Title => GetMetaText("Title");
-
     /// <summary>The document information's Creator; a value set here is written by the next Save.</summary>
     public string Creator
     {
