@@ -51,7 +51,7 @@ namespace PDFConverter.API
                     string selectRange = PDFConvertArg.SelectPageModel.SelectRange;
                     bool result = false;
 
-                    if (PDFConvertArg.SelectPageModel.PageSelect == PageSelectEnum.SelectByCount)
+                    if (PDFConvertArg.SelectPageModel.PageSelect == PageSelectEnum.FixedPointSplit)
                     {
                         if (!string.IsNullOrWhiteSpace(selectRange))
                         {
