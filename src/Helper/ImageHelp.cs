@@ -2,11 +2,15 @@ using iTextSharp.text;
 using iTextSharp.text.pdf;
 using PDFConverter.Enums;
 using PDFConverter.Helper.PDFHelp;
+using SixLabors.ImageSharp;
+using SixLabors.ImageSharp.PixelFormats;
 using SixLabors.ImageSharp.Processing;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading.Tasks;
+using Image = iTextSharp.text.Image;
+using Rectangle = iTextSharp.text.Rectangle;
 
 namespace PDFConverter.Helper
 {
@@ -68,6 +72,49 @@ namespace PDFConverter.Helper
                     try { File.Delete(outputPath); } catch { }
                     return (false, ex.Message);
                 }
+            });
+        }
+
+        /// <summary>
+        /// PDF转图片: renders the listed pages (1-based; all when the list is empty) through PDFium
+        /// at twice the page size on white into saveDir as "&lt;name&gt;_&lt;page&gt;.&lt;ext&gt;" (jpg, bmp,
+        /// else png) and returns how many were written.
+        /// </summary>
+        public static Task<int> PDFToImages(string pdfPath, string saveDir, string fileName, IList<int> pages, string extension, string password = null)
+        {
+            return Task.Run(() =>
+            {
+                string ext = (extension ?? "png").TrimStart('.').ToLowerInvariant();
+                Directory.CreateDirectory(saveDir);
+                int count = 0;
+                using (var reader = Docnet.Core.DocLib.Instance.GetDocReader(pdfPath, password, new Docnet.Core.Models.PageDimensions(2.0)))
+                {
+                    foreach (int page in PDFMergeHelp.SelectedPages(pages, reader.GetPageCount()))
+                    {
+                        using (var pageReader = reader.GetPageReader(page - 1))
+                        using (var rendered = SixLabors.ImageSharp.Image.LoadPixelData<Bgra32>(pageReader.GetImage(), pageReader.GetPageWidth(), pageReader.GetPageHeight()))
+                        using (var image = new SixLabors.ImageSharp.Image<Rgb24>(rendered.Width, rendered.Height, SixLabors.ImageSharp.Color.White))
+                        {
+                            image.Mutate(x => x.DrawImage(rendered, 1f));
+                            string path = Path.Combine(saveDir, $"{fileName}_{page}.{ext}");
+                            switch (ext)
+                            {
+                                case "jpg":
+                                case "jpeg":
+                                    image.SaveAsJpeg(path);
+                                    break;
+                                case "bmp":
+                                    image.SaveAsBmp(path);
+                                    break;
+                                default:
+                                    image.SaveAsPng(path);
+                                    break;
+                            }
+                        }
+                        count++;
+                    }
+                }
+                return count;
             });
         }
 

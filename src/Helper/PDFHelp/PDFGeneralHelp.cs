@@ -1,3 +1,5 @@
+using PdfSharp.Pdf;
+using PdfSharp.Pdf.IO;
 using SixLabors.ImageSharp;
 using System.IO;
 using System.Threading.Tasks;
@@ -24,7 +26,7 @@ namespace PDFConverter.Helper.PDFHelp
                 string fileName = Path.GetFileNameWithoutExtension(pdfPath);
                 Directory.CreateDirectory(saveDir);
                 int count = 0;
-                using (var document = PdfDocument.Open(pdfPath))
+                using (var document = UglyToad.PdfPig.PdfDocument.Open(pdfPath))
                 {
                     foreach (Page page in document.GetPages())
                     {
@@ -63,6 +65,28 @@ namespace PDFConverter.Helper.PDFHelp
                     }
                 }
                 return count;
+            });
+        }
+
+        /// <summary>
+        /// PDF压缩: saves the document again with every stream compressed at the best level; a
+        /// password opens a protected source and the copy is written without it.
+        /// </summary>
+        public static Task CompressPDF(string sourcePath, string outFilePath, string password = null)
+        {
+            return Task.Run(() =>
+            {
+                using (var document = string.IsNullOrEmpty(password)
+                    ? PdfReader.Open(sourcePath, PdfDocumentOpenMode.Modify)
+                    : PdfReader.Open(sourcePath, password, PdfDocumentOpenMode.Modify))
+                {
+                    document.Options.NoCompression = false;
+                    document.Options.CompressContentStreams = true;
+                    document.Options.FlateEncodeMode = PdfFlateEncodeMode.BestCompression;
+                    document.Options.UseFlateDecoderForJpegImages = PdfUseFlateDecoderForJpegImages.Automatic;
+                    document.Options.EnableCcittCompressionForBilevelImages = true;
+                    document.Save(outFilePath);
+                }
             });
         }
     }
