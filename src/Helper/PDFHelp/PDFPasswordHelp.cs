@@ -86,14 +86,16 @@ namespace PDFConverter.Helper.PDFHelp
             {
                 try
                 {
-                    var reader = new PdfReader(sourcePath);
-                    try
+                    // iTextSharp refuses to copy pages without the owner password; PDFsharp's
+                    // import mode reads them.
+                    using (var source = PdfSharp.Pdf.IO.PdfReader.Open(sourcePath, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import))
+                    using (var copy = new PdfSharp.Pdf.PdfDocument())
                     {
-                        CopyAll(reader, outPath);
-                    }
-                    finally
-                    {
-                        reader.Close();
+                        foreach (var page in source.Pages)
+                        {
+                            copy.AddPage(page);
+                        }
+                        copy.Save(outPath);
                     }
                     return true;
                 }
