@@ -53,19 +53,21 @@ namespace PDFConverter.API
             {
                 progressTimer?.Dispose();
                 progress = 1f;
-                progressTimer = new Timer(_ =>
+                OnProgress(PDFConvertArg.TaskID, progress);
+                Timer timer = null;
+                timer = new Timer(_ =>
                 {
-                    float value;
+                    // Reported under the lock, so no progress follows the end of the task.
                     lock (progressLock)
                     {
-                        if (progressTimer == null) return;
+                        if (progressTimer != timer) return;
                         progress += (99f - progress) / 10f;
-                        value = progress;
+                        OnProgress(PDFConvertArg.TaskID, progress);
                     }
-                    OnProgress(PDFConvertArg.TaskID, value);
-                }, null, 200, 200);
+                }, null, Timeout.Infinite, Timeout.Infinite);
+                progressTimer = timer;
+                timer.Change(200, 200);
             }
-            OnProgress(PDFConvertArg.TaskID, 1f);
         }
 
         /// <summary>
