@@ -188,6 +188,12 @@ namespace PDFConverter.AppTests
             Assert.Equal(2, await PDFGeneralHelp.PDFExtractImages(Out("images.pdf"), extracted, "jpg"));
             Assert.Equal(new[] { "images_1_1.jpg", "images_2_1.jpg" }, Directory.GetFiles(extracted).Select(Path.GetFileName).OrderBy(n => n).ToArray());
             Assert.Equal(0, await PDFGeneralHelp.PDFExtractImages(MakePdf("text.pdf", 1), Out("none"), "png"));
+
+            // PDF to images: the selected pages only, rendered at twice the page size.
+            var pages = Directory.CreateDirectory(Out("pages")).FullName;
+            Assert.Equal(1, await ImageHelp.PDFToImages(Out("images.pdf"), pages, "images", new List<int> { 2 }, "png"));
+            using (var page = SixLabors.ImageSharp.Image.Load(Path.Combine(pages, "images_2.png")))
+                Assert.Equal(new[] { 120, 240 }, new[] { page.Width, page.Height });
         }
 
         [Fact]
