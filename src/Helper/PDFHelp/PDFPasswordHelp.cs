@@ -56,10 +56,8 @@ namespace PDFConverter.Helper.PDFHelp
                 var reader = string.IsNullOrEmpty(password) ? new PdfReader(sourcePath) : new PdfReader(sourcePath, Encoding.UTF8.GetBytes(password));
                 try
                 {
-                    if (reader.IsEncrypted() && !reader.IsOpenedWithFullPermissions)
-                    {
-                        return "PdfReader not opened with owner password";
-                    }
+                    // Opened with the open password of a file that has another edit password,
+                    // iTextSharp refuses the copy with "PdfReader not opened with owner password".
                     CopyAll(reader, outPath);
                 }
                 finally
