@@ -14,17 +14,17 @@ using System.Windows;
 using System.Windows.Interop;
 using GlobalConfig;
 using Microsoft.Win32;
-using Netpower.App;
-using Netpower.AppBase;
-using Netpower.AppBase.Account;
-using Netpower.AppBase.Pay;
-using Netpower.Common;
-using Netpower.Models;
-using Netpower.Models.App;
-using Netpower.Server;
-using Netpower.Server.Models;
-using Netpower.UI;
-using Netpower.UI.Common;
+using Torlavex.App;
+using Torlavex.AppBase;
+using Torlavex.AppBase.Account;
+using Torlavex.AppBase.Pay;
+using Torlavex.Common;
+using Torlavex.Models;
+using Torlavex.Models.App;
+using Torlavex.Server;
+using Torlavex.Server.Models;
+using Torlavex.UI;
+using Torlavex.UI.Common;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json.Serialization;
@@ -44,15 +44,15 @@ using org.ofdrw.converter;
 
 namespace PDFConverter
 {
-    class NetpowerApp : NetpowerAppCore<App>
+    class TorlavexApp : TorlavexAppCore<App>
     {
         /// <summary>
         /// Lazy creates the single instance on first access, so every caller of Instance shares one
-        /// NetpowerApp and construction happens only once.
+        /// TorlavexApp and construction happens only once.
         /// </summary>
-        static Lazy<NetpowerApp> s_r_instance = new Lazy<NetpowerApp>(() => new NetpowerApp());
+        static Lazy<TorlavexApp> s_r_instance = new Lazy<TorlavexApp>(() => new TorlavexApp());
 
-        public static NetpowerApp Instance {
+        public static TorlavexApp Instance {
             get { return s_r_instance.Value; }
         }
 
@@ -119,7 +119,7 @@ namespace PDFConverter
             }
             catch (Exception ex)
             {
-                NetpowerDev.Logger.Error(ex, nameof(HandleDeviceId));
+                TorlavexDev.Logger.Error(ex, nameof(HandleDeviceId));
             }
             return DeviceIdentifierHelper.GenerateIdentifier();
 
@@ -393,7 +393,7 @@ namespace PDFConverter
                 WindowHelper.ActiveWindow(windowHandle);
             });
             // 处理启动参数
-            NetpowerApp.HandleArgs(e.Args);
+            TorlavexApp.HandleArgs(e.Args);
         }
 
         /// <summary>
@@ -446,7 +446,7 @@ namespace PDFConverter
             }
             catch (Exception ex)
             {
-                NetpowerDev.Logger.Error(ex, nameof(HandleArgs));
+                TorlavexDev.Logger.Error(ex, nameof(HandleArgs));
             }
 
         }
@@ -493,7 +493,7 @@ namespace PDFConverter
             // Marking the exception handled keeps the app running. The exception is only logged as
             // fatal.
             e.Handled = true;
-            NetpowerDev.Logger.Fatal($"捕获到未处理的异常 - {e.Exception}", nameof(OnException));
+            TorlavexDev.Logger.Fatal($"捕获到未处理的异常 - {e.Exception}", nameof(OnException));
         }
 
         protected override void OnStartupConfiguration()
@@ -506,7 +506,7 @@ namespace PDFConverter
                 Package = ApplicationInformation.PackageName,
                 AnalysisPackage = ApplicationInformation.PackageName2,
                 Platform = ApplicationInformation.Platform,
-                NetpowerApiKey = ApplicationInformation.NetpowerApiKey,
+                TorlavexApiKey = ApplicationInformation.TorlavexApiKey,
             };
             // Writes the platform into the exe's .config before the app config is set. It quietly
             // does nothing when the file cannot be written.
@@ -642,7 +642,7 @@ namespace PDFConverter
             }
             catch (Exception ex)
             {
-                NetpowerDev.Logger.Error(ex, nameof(SavePlatformToConfig));
+                TorlavexDev.Logger.Error(ex, nameof(SavePlatformToConfig));
             }
         }
 
@@ -666,7 +666,7 @@ namespace PDFConverter
             }
             catch (Exception ex)
             {
-                NetpowerDev.Logger.Error(ex, nameof(GetLocalABTest));
+                TorlavexDev.Logger.Error(ex, nameof(GetLocalABTest));
             }
             return result.ToArray();
         }

@@ -1,7 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using HandyControl.Tools.Extension;
-using Netpower.AppBase;
+using Torlavex.AppBase;
 using PDFConverter.LimitToast;
 using PDFConverter.Utils;
 using System;

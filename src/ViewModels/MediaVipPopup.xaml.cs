@@ -7,15 +7,15 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using Netpower.AppBase;
-using Netpower.Models.App;
-using Netpower.UI;
+using Torlavex.AppBase;
+using Torlavex.Models.App;
+using Torlavex.UI;
 using PDFConverter.Helper;
 using PDFConverter.Models;
 
 namespace PDFConverter.ViewModels
 {
-    public class MediaVipPopupViewModel : GoodsObservableObjects
+    public partial class MediaVipPopupViewModel : GoodsObservableObjects
     {
         private int _index = 0;
         private PDFConverter.Helper.TimeHelper.CountdownTimer? _countdownTimer;
@@ -410,7 +410,7 @@ namespace PDFConverter.ViewModels
 
             // The returned span is shown right away and also starts the timer, so the display is
             // correct before the first tick.
-            var timePromotion = NetpowerApp.Instance.StartTimeMethod(0, true);
+            var timePromotion = TorlavexApp.Instance.StartTimeMethod(0, true);
 
             Countdown = timePromotion;
             _countdownTimer.Start(timePromotion);
@@ -424,7 +424,7 @@ namespace PDFConverter.ViewModels
         {
             _countdownTimer?.Stop();
             Countdown = TimeSpan.Zero;
-            NetpowerApp.Instance.IsCouponClaimed = false;
+            TorlavexApp.Instance.IsCouponClaimed = false;
 
             if (MainGoods is not null) MainGoods.Price = MainGoods.OrgPrice;
             if (OtherGoods is not null) OtherGoods.Price = OtherGoods.OrgPrice;

@@ -1,9 +1,9 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using DryIoc.ImTools;
-using Netpower.AppBase;
-using Netpower.Models.App;
-using Netpower.UI;
+using Torlavex.AppBase;
+using Torlavex.Models.App;
+using Torlavex.UI;
 using PDFConverter.Helper.TimeHelper;
 using PDFConverter.LimitToast;
 using PDFConverter.Models;
@@ -278,7 +278,7 @@ namespace PDFConverter.ViewModels
             _countdownTimer.Completed += new Action(TimeCloseMethod);
             // The remaining discount time comes from the app, and it is shown right away so the
             // display is not empty before the first tick.
-            var countDown = NetpowerApp.Instance.StartTimeMethod(0L, true);
+            var countDown = TorlavexApp.Instance.StartTimeMethod(0L, true);
             CountDownTimeSpan = countDown;
             _countdownTimer.Start(countDown);
         }
@@ -292,7 +292,7 @@ namespace PDFConverter.ViewModels
         {
             _countdownTimer?.Stop();
             CountDownTimeSpan = TimeSpan.Zero;
-            NetpowerApp.Instance.IsCouponClaimed = false;
+            TorlavexApp.Instance.IsCouponClaimed = false;
             IsUseCoupon = false;
             if(SelectedGoods != null)
             {
