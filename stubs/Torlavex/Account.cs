@@ -3,7 +3,6 @@
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using Torlavex.AppBase.Account;
 using Torlavex.Models.App;
 
 namespace Torlavex.AppBase
@@ -12,39 +11,27 @@ namespace Torlavex.AppBase
     {
         public string Token { get; set; }
         public AccountType AccountType { get; set; }
-        public bool IsVip { get; set; }
     }
 
     public class AccountManager
     {
-        /// <summary>Null while signed out.</summary>
-        public UserInfo User { get; private set; }
+        /// <summary>Null while signed out, which is always here.</summary>
+        public UserInfo User => null;
 
         public bool IsLogin => User != null;
 
+        // Raised when the sign-in state or the user changes; neither ever changes here.
+#pragma warning disable CS0067
         public event EventHandler LoginStateChanged;
 
         public event EventHandler UserChanged;
-
-        internal Action<EvritraAccountOptions> AccountOptions { get; set; }
-
-        internal Action<EvritraAccountOptions> DeviceAccountOptions { get; set; }
-
-        internal bool UseDeviceVipInfo { get; set; }
+#pragma warning restore CS0067
 
         /// <summary>No sign-in service answers: returns false and stays signed out.</summary>
         public Task<bool> LoginAsync(Window owner = null) => Task.FromResult(false);
 
-        public Task LogoutAsync()
-        {
-            if (User != null)
-            {
-                User = null;
-                LoginStateChanged?.Invoke(this, EventArgs.Empty);
-                UserChanged?.Invoke(this, EventArgs.Empty);
-            }
-            return Task.CompletedTask;
-        }
+        /// <summary>Nobody is signed in, so there is nothing to sign out.</summary>
+        public Task LogoutAsync() => Task.CompletedTask;
 
         /// <summary>Nothing to refresh from: the user stays as is.</summary>
         public Task UpdateUserAsync() => Task.CompletedTask;
@@ -73,9 +60,9 @@ namespace Torlavex.AppBase.Account
 
     public static class EvritraEx
     {
+        // The sign-in provider's servers can't be reached, so registering and choosing it changes nothing.
         public static void RegisterEvritraAccount(AccountManager account, Action<EvritraAccountOptions> configure)
         {
-            account.AccountOptions = configure;
         }
 
         public static void UseEvritraAccount(AccountManager account)
@@ -85,14 +72,13 @@ namespace Torlavex.AppBase.Account
 
     public static class EvritraDeviceEx
     {
+        // The device sign-in's servers can't be reached either: registering it changes nothing.
         public static void RegisterEvritraDeviceAccount(AccountManager account, Action<EvritraAccountOptions> configure)
         {
-            account.DeviceAccountOptions = configure;
         }
 
         public static void EnableUsingEvritraDeviceVipInfo(AccountManager account, bool enable)
         {
-            account.UseDeviceVipInfo = enable;
         }
 
         /// <summary>Neither a cached account nor the device account can be confirmed: false.</summary>

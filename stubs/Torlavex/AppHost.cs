@@ -136,7 +136,12 @@ namespace Torlavex.App
             startupWindow?.Show();
             try
             {
-                await StartupWindowLoadingHandler();
+                // A loading handler that reports failure ends the program before any main window.
+                if (!await StartupWindowLoadingHandler())
+                {
+                    App.Shutdown(1);
+                    return;
+                }
                 var login = TryAutoLoginAsync();
                 if (IsSyncInit)
                 {

@@ -52,12 +52,17 @@ namespace Torlavex.AppBase
             string.Equals(GetRole(testName), role, StringComparison.OrdinalIgnoreCase);
     }
 
-    /// <summary>Analytics: events are dropped.</summary>
+    /// <summary>Analytics: no analytics server, so events only go to the trace listeners.</summary>
     public class AnalysisManager
     {
         public void SendExceptionEvent(Exception exception)
         {
-            System.Diagnostics.Trace.WriteLine(exception);
+            System.Diagnostics.Trace.WriteLine(exception, "Analysis");
+        }
+
+        public void TrackCustomEvent(string name, params string[] values)
+        {
+            System.Diagnostics.Trace.WriteLine(name + ": " + string.Join(" | ", values), "Analysis");
         }
     }
 

@@ -1,7 +1,6 @@
 // Stands in for the maker's framework (Torlavex): the payment service and the goods window's view
 // model base. The maker's billing servers can't be had: goods come only from the app's local goods
-// config, no order gets a payment QR code, and nothing is ever paid, so VIP stays false. Only a
-// test's own call (RaisePayEvent) can report a payment.
+// config, no order gets a payment QR code, and nothing is ever paid (PayEvent is never raised).
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -129,9 +128,12 @@ namespace Torlavex.AppBase
         {
         }
 
+        // No payment and no pending order ever report back here.
+#pragma warning disable CS0067
         public event EventHandler<PayArgs> PayEvent;
 
         public event EventHandler<PayArgs> AutoQueryQrcodePayStateExpired;
+#pragma warning restore CS0067
 
         public event EventHandler<GoodsWindowLoadEventArgs> GoodsWindowLoaded;
 
@@ -176,9 +178,6 @@ namespace Torlavex.AppBase
         public void AutoQueryQrcodePayState()
         {
         }
-
-        /// <summary>Reports a payment state to the PayEvent handlers; the billing servers never call it.</summary>
-        public void RaisePayEvent(PayArgs args) => PayEvent?.Invoke(this, args);
 
         public void RegisterGoodsWindow<TWindow, TViewModel>()
             where TWindow : Window, new()
