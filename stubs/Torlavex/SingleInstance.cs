@@ -60,16 +60,14 @@ namespace Torlavex.App
                             }
                         }
                     }
-                    catch (ObjectDisposedException)
+                    catch (Exception) when (_listener == null)
                     {
-                        return;
-                    }
-                    catch (SocketException) when (_listener == null)
-                    {
+                        // Disposed: stop listening.
                         return;
                     }
                     catch (Exception)
                     {
+                        // A start that broke off mid-message: wait for the next one.
                         continue;
                     }
                     onArgs(args);
