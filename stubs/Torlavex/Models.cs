@@ -1,6 +1,5 @@
 // Stands in for the maker's framework (Torlavex, formerly Netpower), which no registry serves: the app
 // and payment models its callers name, written from those callers.
-using System;
 
 namespace Torlavex.Models.App
 {
@@ -12,7 +11,6 @@ namespace Torlavex.Models.App
         GalvoRio_Tablet, Microsoft_PDF, NetpowerPDFAndroid, NetpowerPDFH5, NotNet, NotNetWPS, PDFConverterEvritra,
         StaticPdf, Tencent_QQ, TorlavexFenvitorGJO, Torlavex_C, Torlavex_FENVITOR, Torlavex_FENVITOR_Lite2,
         Torlavex_JiaoFang, Torlavex_JiaoFang_Lite, Torlavex_Shadowbear, ValsaLin, Wo_Office,
-        // names of the framework's older (Netpower) releases
         compla, evritra, iWPS,
         华为应用市场HA, 腾讯软件开放平台OPEN, 英伟达应用商场封装Win, 麒麟ARM市场,
     }
@@ -20,7 +18,6 @@ namespace Torlavex.Models.App
     public enum PayType
     {
         Wx, WxPay, AliPay, Alipay, Aggregation, CloudSubscription, ComPosite, Evritra, MicrosoftStore, Native, PayPal, ValsaLin,
-        // names of the framework's older (Netpower) releases
         aliPay, weiXinPay, weiMengPay,
     }
 
