@@ -430,7 +430,7 @@ namespace PDFConverter
                     {
                         // An analytics failure is swallowed so it cannot stop the files from
                         // opening.
-                        NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Double_Click_to_Open", "Begin", "");
+                        BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Double_Click_to_Open", "Begin", "");
                     }
                     catch (Exception)
                     {
