@@ -1,3 +1,3 @@
 using System.Runtime.CompilerServices;
 
-[assembly: InternalsVisibleTo("PDFConverter.AppTests")]
+[assembly: InternalsVisibleTo("PDFConverter.Tests")]

@@ -6,16 +6,6 @@ using System.IO;
 namespace PDFConverter.ViewModel
 {
     /// <summary>
-    /// Image format of the PDF-to-image result.
-    /// </summary>
-    public enum ImageFormat
-    {
-        JPG,
-        PNG,
-        BMP,
-    }
-
-    /// <summary>
     /// The PDF-to page (main window index 1): one list per target format, the target's options,
     /// and the results beside the sources or in the chosen folder.
     /// </summary>

@@ -10,7 +10,7 @@ namespace PDFConverter.Tests
     // The console tool runs as a person starts it: its exe in its own folder, the file as argument.
     public class ConsoleToolTests
     {
-        private static readonly string ToolDir = AppDomain.CurrentDomain.BaseDirectory;
+        private static readonly string ToolDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ConsoleTool");
 
         // The tool's Md5Helper.GetMD5: MD5 of the default code page's bytes, lowercase hex. Computed here because a type
         // of the tool would load the WPF program's PDFConverter.dll instead (assembly names ignore case).

@@ -12,7 +12,7 @@ using PDFConverter.LimitToast;
 using PDFConverter.Models;
 using Xunit;
 
-namespace PDFConverter.AppTests
+namespace PDFConverter.Tests
 {
     // The PDF actions through the helpers the workers in src/API call, on PDFs made here.
     public class PdfActionTests : IDisposable
