@@ -38,5 +38,13 @@ namespace HandyControl.Controls
         }
 
         public void Close() => window.Close();
+
+        /// <summary>Names a window as the owner of the dialogs shown with that token.</summary>
+        public static readonly DependencyProperty TokenProperty =
+            DependencyProperty.RegisterAttached("Token", typeof(string), typeof(Dialog), new PropertyMetadata(null));
+
+        public static string GetToken(DependencyObject element) => (string)element.GetValue(TokenProperty);
+
+        public static void SetToken(DependencyObject element, string value) => element.SetValue(TokenProperty, value);
     }
 }

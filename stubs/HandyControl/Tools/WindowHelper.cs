@@ -13,11 +13,11 @@ namespace HandyControl.Tools
             return app?.Windows.OfType<Window>().FirstOrDefault(w => w.IsActive) ?? app?.MainWindow;
         }
 
-        /// <summary>The open window whose name or class name is token, else the active window.</summary>
+        /// <summary>The open window whose name, class name or Dialog.Token is token, else the active window.</summary>
         public static Window GetWindow(string token)
         {
             var named = string.IsNullOrEmpty(token) ? null : Application.Current?.Windows.OfType<Window>()
-                .FirstOrDefault(w => w.IsLoaded && (w.Name == token || w.GetType().Name == token));
+                .FirstOrDefault(w => w.IsLoaded && (w.Name == token || w.GetType().Name == token || Controls.Dialog.GetToken(w) == token));
             return named ?? GetActiveWindow();
         }
     }
