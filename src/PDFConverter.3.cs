@@ -9,7 +9,6 @@ using System.Security.Cryptography;
 using Aspose.Words;
 using Aspose.Words.Saving;
 using Aspose.Cells;
-using Aspose.Cells.Drawing;
 using Aspose.Pdf;
 
 

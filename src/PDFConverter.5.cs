@@ -3,18 +3,12 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Aspose.Cells.Rendering;
 using Aspose.Pdf.Text;
-using Aspose.Pdf.Annotations;
-using Aspose.Pdf.Operators;
 using Aspose.Slides;
-using Aspose.Slides.Pptx;
 using Aspose.Words;
 using Aspose.Words.Saving;
-using Aspose.Words.Layout;
 using System.Drawing.Imaging;
 using Aspose.Cells;
-using Aspose.Cells.Drawing;
 
 namespace PDFConverter
 {

@@ -11,7 +11,6 @@ using System.Threading;
 
 using Aspose.Cells;
 using Aspose.Pdf;
-using Aspose.Pdf.Generator;
 using Aspose.Slides.Export;
 using Aspose.Slides;
 

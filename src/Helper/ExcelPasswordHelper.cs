@@ -11,7 +11,7 @@ namespace PDFConverter.Helper
         public static void SetAsposeLicense()
         { 
             Aspose.Cells.License asposeCellsLic = new Aspose.Cells.License();
-            asposeCellsLic.SetLicense(new MemoryStream(Convert.FromBase64String(Base64Key))); 
+            asposeCellsLic.SetLicense(new MemoryStream(System.Convert.FromBase64String(Base64Key))); 
         }
 
         public static bool IsExcelFileEncrypted(string filePath)
