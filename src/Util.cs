@@ -96,11 +96,11 @@ namespace PDFConverter
             {
                 foreach (DirectoryInfo feildInfo in dyInfo.GetDirectories())
                 {
-                    FindFiles(dyInfo + feildInfo.ToString() + "\\", fileSet);
+                    FindFiles(feildInfo.FullName, fileSet);
                 }
                 foreach (FileInfo feildInfo in dyInfo.GetFiles())
                 {
-                    fileSet.Add(dyInfo + feildInfo.ToString());
+                    fileSet.Add(feildInfo.FullName);
                 }
             }
             catch (Exception e)
