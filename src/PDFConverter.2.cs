@@ -920,7 +920,7 @@ namespace PDFConverter
             string path = "";
             if (pdftoword_other_folder_radio.Checked)
             {
-                if (pdftoimg_retain_struct_checkbox.Checked)
+                if (pdftoword_retain_struct_checkbox.Checked)
                 {
                     String oldPath = Path.GetDirectoryName(filePathName);
                     String driverName = Path.GetPathRoot(filePathName);
