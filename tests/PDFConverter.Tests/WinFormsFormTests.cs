@@ -156,8 +156,11 @@ namespace PDFConverter.Tests
         [Fact]
         public void WithoutAValidRegisterCodeTheFormRunsAsTrial()
         {
+            // The form's own key: its values are put back afterwards.
             var key = @"SOFTWARE\AllaVia";
-            Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(key, false);
+            var machine = Microsoft.Win32.Registry.LocalMachine;
+            var saved = machine.OpenSubKey(key)?.GetValueNames().ToDictionary(n => n, n => machine.OpenSubKey(key).GetValue(n));
+            machine.DeleteSubKeyTree(key, false);
             var form = NewForm();
             try
             {
@@ -177,7 +180,8 @@ namespace PDFConverter.Tests
             }
             finally
             {
-                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(key, false);
+                machine.DeleteSubKeyTree(key, false);
+                saved?.ToList().ForEach(v => machine.CreateSubKey(key).SetValue(v.Key, v.Value));
             }
         }
 
