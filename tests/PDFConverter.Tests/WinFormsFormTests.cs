@@ -12,8 +12,12 @@ using Form = PDFConverter.PDFConverter;
 
 namespace PDFConverter.Tests
 {
-    public class WinFormsFormTests
+    public class WinFormsFormTests : IDisposable
     {
+        private readonly string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "winforms-" + Guid.NewGuid().ToString("N"))).FullName;
+
+        public void Dispose() => Directory.Delete(dir, true);
+
         // The form's constructor stops at its ciphertext title (see README); the tests build the
         // window without it: the Form base, then the form's own InitializeComponent.
         private static Form NewForm()
@@ -51,7 +55,7 @@ namespace PDFConverter.Tests
             Assert.False(thread.IsAlive, worker + " did not finish");
         }
 
-        private static string MakePdf(string dir, string name, int pages)
+        private string MakePdf(string name, int pages)
         {
             var path = Path.Combine(dir, name);
             var doc = new PdfDocument();
@@ -63,20 +67,12 @@ namespace PDFConverter.Tests
             return path;
         }
 
-        private static string TempDir()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), "winforms-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            return dir;
-        }
-
         [Fact]
         public void MergeJoinsTheListedPdfsInListOrder()
         {
-            var dir = TempDir();
             var form = NewForm();
-            Call(form, "AddPdfmergeListView", MakePdf(dir, "a.pdf", 2));
-            Call(form, "AddPdfmergeListView", MakePdf(dir, "b.pdf", 1));
+            Call(form, "AddPdfmergeListView", MakePdf("a.pdf", 2));
+            Call(form, "AddPdfmergeListView", MakePdf("b.pdf", 1));
             File.WriteAllText(Path.Combine(dir, "c.txt"), "not a pdf");
             Call(form, "AddPdfmergeListView", Path.Combine(dir, "c.txt"));
             var output = Path.Combine(dir, "merged.pdf");
@@ -92,7 +88,7 @@ namespace PDFConverter.Tests
         public void SplitByPageWritesOneFilePerPageInTheCurrentDirectory()
         {
             var form = NewForm();
-            Control<TextBox>(form, "select_partition_file_textbox").Text = MakePdf(TempDir(), "three.pdf", 3);
+            Control<TextBox>(form, "select_partition_file_textbox").Text = MakePdf("three.pdf", 3);
             Control<RadioButton>(form, "parition_by_page_radio").Checked = true;
             var pages = Enumerable.Range(1, 3).Select(i => Path.Combine(Environment.CurrentDirectory, "page_" + i + ".pdf")).ToList();
             try
@@ -110,13 +106,12 @@ namespace PDFConverter.Tests
         [Fact]
         public void EncryptNeedsTwoDifferentPasswordsAndWritesAnAesFile()
         {
-            var dir = TempDir();
             var form = NewForm();
             Control<CheckBox>(form, "encrypt_open_password_checkbox").Checked = true;
             Control<CheckBox>(form, "encrypt_modify_doc_checkbox").Checked = false;
             Control<TextBox>(form, "encrypt_open_password_textbox").Text = "same";
             Control<TextBox>(form, "encrypt_author_password_textbox").Text = "same";
-            var source = MakePdf(dir, "plain.pdf", 2);
+            var source = MakePdf("plain.pdf", 2);
             var output = Path.Combine(dir, "locked.pdf");
             var row = new ListViewItem(new[] { source, "待处理" });
 
@@ -136,9 +131,8 @@ namespace PDFConverter.Tests
         [Fact]
         public void TrialPdfToImagesRendersOnlyTheFirstPages()
         {
-            var dir = TempDir();
             var form = NewForm();
-            var source = MakePdf(dir, "four.pdf", Form.FreeVersionLimit + 1);
+            var source = MakePdf("four.pdf", Form.FreeVersionLimit + 1);
             var row = new ListViewItem(new[] { source, "待处理" });
 
             RunWorker("PdftoimgHandleThread", new Form.ThreadData(source, dir, row, form));
@@ -188,7 +182,6 @@ namespace PDFConverter.Tests
         [Fact]
         public void FindFilesListsEveryFileUnderTheFolder()
         {
-            var dir = TempDir();
             Directory.CreateDirectory(Path.Combine(dir, "sub"));
             File.WriteAllText(Path.Combine(dir, "a.pdf"), "");
             File.WriteAllText(Path.Combine(dir, "sub", "b.PDF"), "");
