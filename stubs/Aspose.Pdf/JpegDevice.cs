@@ -11,17 +11,8 @@ namespace Aspose.Pdf.Devices
 {
     public class JpegDevice
     {
-        public JpegDevice() : this(150)
-        {
-        }
-
-        public JpegDevice(int resolution)
-        {
-            Resolution = resolution;
-        }
-
         /// <summary>Dots per inch of the image.</summary>
-        public int Resolution { get; }
+        private const int Resolution = 150;
 
         public void Process(Page page, Stream output)
         {
