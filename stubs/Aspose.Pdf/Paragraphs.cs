@@ -123,10 +123,14 @@ namespace Aspose.Pdf.Text
                 do
                 {
                     // Takes the longest head of the line that fits the width (at least one character).
-                    int length = rest.Length;
-                    while (length > 1 && flow.Graphics.MeasureString(rest.Substring(0, length), font).Width > flow.Width)
+                    int length = 1, longest = rest.Length;
+                    while (length < longest)
                     {
-                        length--;
+                        int middle = (length + longest + 1) / 2;
+                        if (flow.Graphics.MeasureString(rest.Substring(0, middle), font).Width <= flow.Width)
+                            length = middle;
+                        else
+                            longest = middle - 1;
                     }
                     XGraphics graphics = flow.Take(font.GetHeight(), out double top);
                     graphics.DrawString(rest.Substring(0, length), font, XBrushes.Black, new XPoint(flow.Left, top + font.GetHeight() * 0.8));
