@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using PDFConverter.Controls.Print;
 using PDFConverter.Tool.Utils;
 using System;
 using System.Drawing;
@@ -24,7 +25,7 @@ namespace PDFConverter.Models
         private float _fontSize;
         private SolidColorBrush _fontColor;
         private bool _isBold, _isItalic, _isUnderLine;
-        private XWatemarkDock _xWatermarkDock;
+        private XWatermarkDock _xWatermarkDock;
         private float _angle;
         private int _transparency;
         private int _proportion;
@@ -43,7 +44,7 @@ namespace PDFConverter.Models
         {
             _horizontalOffset = 10;
             _verticalOffset = 10;
-            _xWatermarkDock = XWatemarkDock.MiddleCenter;
+            _xWatermarkDock = XWatermarkDock.MiddleCenter;
             _xpageRange = XPageRange.All;
             // Every new instance gets a unique preview image path, a 32-character hex GUID plus
             // ".png", under ApplicationData\PDFConvert. The folder is not created here.
@@ -166,7 +167,7 @@ namespace PDFConverter.Models
                 OnPropertyChanged(nameof(IsUnderline));
             }
         }
-        public XWatemarkDock XWatermarkDock
+        public XWatermarkDock XWatermarkDock
         {
             get{ return _xWatermarkDock; }
             set

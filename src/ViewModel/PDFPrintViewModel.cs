@@ -533,7 +533,7 @@ namespace PDFConverter.ViewModel
             {
                 // Security is removed and the copy is saved over the decrypted file, so the queued
                 // task points to a file with no password.
-                pdfDocument.SecuritySettings.DocumentSecurityLevel = PdfDocumentSecurityLevel.None;
+                pdfDocument.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
                 string s = "";
                 if (pdfDocument.CanSave(ref s))
                 {

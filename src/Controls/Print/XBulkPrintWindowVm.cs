@@ -22,6 +22,7 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Threading;
 using FontFamily = System.Drawing.FontFamily;
+using ImageFormat = System.Drawing.Imaging.ImageFormat;
 
 namespace PDFConverter.Controls.Print;
 
