@@ -1,4 +1,3 @@
-using PDFConverter.Control;
 using PDFConverter.Helper;
 using PDFConverter.Models;
 using PDFConverter.Services;

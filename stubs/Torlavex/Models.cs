@@ -23,7 +23,7 @@ namespace Torlavex.Models.App
 
     public enum VipType
     {
-        None, Month2, DaySubscription, Year, Year2, Year3, Permanent, RedEnvelope, Vip6, GeneralSVIP,
+        None, Month2, DaySubscription, Year, Year2, Year3, Permanent, RedEnvelope, Vip6, GeneralSVIP, enterprise,
     }
 
     public enum AccountType
