@@ -1,0 +1,44 @@
+using System;
+using System.Collections.Generic;
+using PDFConverter.Helper.TimeHelper;
+using PDFConverter.Services;
+using Xunit;
+
+namespace PDFConverter.Tests
+{
+    public class VipRulesTests
+    {
+        [Fact]
+        public void CouponCountdownReportsTimeLeftThenEndsOnce()
+        {
+            var timer = new CountdownTimer(TimeSpan.FromHours(1));
+            var reported = new List<TimeSpan>();
+            int completed = 0;
+            timer.TimeChanged += reported.Add;
+            timer.Completed += () => completed++;
+
+            timer.Start(TimeSpan.FromMinutes(10));
+            timer.Tick(DateTime.UtcNow.AddMinutes(4));
+            Assert.InRange(reported[0], TimeSpan.FromMinutes(5.9), TimeSpan.FromMinutes(6));
+            Assert.Equal(0, completed);
+
+            // a tick past the end reports zero and completes; later ticks say nothing
+            timer.Tick(DateTime.UtcNow.AddMinutes(11));
+            timer.Tick(DateTime.UtcNow.AddMinutes(12));
+            Assert.Equal(new[] { TimeSpan.Zero }, reported.GetRange(1, reported.Count - 1));
+            Assert.Equal(1, completed);
+
+            // a stopped countdown reports nothing
+            timer.Start(TimeSpan.FromMinutes(10));
+            timer.Stop();
+            timer.Tick(DateTime.UtcNow.AddMinutes(11));
+            Assert.Equal(1, completed);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task FeedbackIsNotReportedSentWhenTheServiceFails()
+        {
+            Assert.False(await HttpCline.UserFeedBackPostMsg("#a#b#c", "user@example.com"));
+        }
+    }
+}
