@@ -40,8 +40,8 @@ namespace PDFConverter.API
         /// </summary>
         private void StartUpdateThread()
         {
-            // One consumer thread handles queued tasks strictly one at a time, in the order they
-            // were enqueued.
+            // One consumer thread starts queued tasks one at a time, in the order they were
+            // enqueued.
             updateThread = new System.Threading.Thread(() =>
             {
                 while (true)
@@ -62,8 +62,7 @@ namespace PDFConverter.API
                     if (isExcute)
                     {
                         var pdfAPI = new PDFConvertAPI(arg, OnConvertProcessChanged, OnConvertCompleted, OnConvertFaild);
-                        // Runs synchronously on this thread, so the next queued task waits until
-                        // this call returns.
+                        // Convert only starts the task, so queued tasks run side by side.
                         pdfAPI.Convert();
                     }
                     else

@@ -1,9 +1,12 @@
 // Stand-in for the outside library Qiniu (see Util.cs): upload settings, put policy, uploaders and
-// download links. The storage service can't be had, so every upload checks what it can here (file,
-// token) and then returns a failed result (Code -1) without sending anything; the links and the
-// resume record's name are built for real.
+// download links. Every upload checks what it can here (file, token), then sends the file as a
+// form (token, key, file) to the zone's upload host, http(s)://up-<zone>.qiniu.com, through the
+// HTTP proxy setting; the storage service can't be had, so without a proxy that serves that host
+// (stubs/ConversionService) the upload fails (Code -1). The links and the resume record's name are
+// built for real.
 using System;
 using System.IO;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json;
@@ -96,11 +99,9 @@ namespace Qiniu.Storage
 
     internal static class Upload
     {
-        internal const string Unreachable = "The storage service cannot be reached from here; nothing was uploaded.";
-
         internal static HttpResult Check(string filePath, string token)
         {
-            if (filePath != null && !File.Exists(filePath))
+            if (filePath != null && !System.IO.File.Exists(filePath))
                 return HttpResult.NoAnswer("File not found: " + filePath);
             return Check(token);
         }
@@ -110,7 +111,59 @@ namespace Qiniu.Storage
             // An upload token is "accessKey:signature:policy".
             if (string.IsNullOrEmpty(token) || token.Split(':').Length != 3)
                 return HttpResult.NoAnswer("Invalid upload token.");
-            return HttpResult.NoAnswer(Unreachable);
+            return null;
+        }
+
+        /// <summary>
+        /// Posts the form and returns the service's answer.
+        /// </summary>
+        internal static HttpResult Send(Config config, Stream data, string key, string token, PutExtra extra)
+        {
+            string boundary = "----" + Guid.NewGuid().ToString("N");
+            var body = new MemoryStream();
+            void Text(string s)
+            {
+                byte[] bytes = Encoding.UTF8.GetBytes(s);
+                body.Write(bytes, 0, bytes.Length);
+            }
+            Text($"--{boundary}\r\nContent-Disposition: form-data; name=\"token\"\r\n\r\n{token}\r\n");
+            if (key != null)
+                Text($"--{boundary}\r\nContent-Disposition: form-data; name=\"key\"\r\n\r\n{key}\r\n");
+            Text($"--{boundary}\r\nContent-Disposition: form-data; name=\"file\"; filename=\"{key}\"\r\nContent-Type: application/octet-stream\r\n\r\n");
+            data.CopyTo(body);
+            Text($"\r\n--{boundary}--\r\n");
+            try
+            {
+                var request = (HttpWebRequest)WebRequest.Create($"{(config.UseHttps ? "https" : "http")}://up-{config.Zone.RegionId}.qiniu.com/");
+                request.Method = "POST";
+                request.ContentType = "multipart/form-data; boundary=" + boundary;
+                request.ContentLength = body.Length;
+                using (Stream stream = request.GetRequestStream())
+                    body.WriteTo(stream);
+                extra?.ProgressHandler?.Invoke(body.Length, body.Length);
+                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    return new HttpResult { Code = (int)response.StatusCode, Text = reader.ReadToEnd() };
+            }
+            catch (WebException ex) when (ex.Response is HttpWebResponse response)
+            {
+                using (response)
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    return new HttpResult { Code = (int)response.StatusCode, Text = reader.ReadToEnd() };
+            }
+            catch (WebException ex)
+            {
+                return HttpResult.NoAnswer(ex.Message);
+            }
+        }
+
+        internal static HttpResult File(Config config, string localFile, string key, string token, PutExtra extra)
+        {
+            HttpResult refused = Check(localFile, token);
+            if (refused != null)
+                return refused;
+            using (FileStream stream = System.IO.File.OpenRead(localFile))
+                return Send(config, stream, key, token, extra);
         }
     }
 
@@ -125,7 +178,7 @@ namespace Qiniu.Storage
 
         public HttpResult UploadFile(string localFile, string key, string token, PutExtra extra)
         {
-            return Upload.Check(localFile, token);
+            return Upload.File(_config, localFile, key, token, extra);
         }
     }
 
@@ -140,14 +193,14 @@ namespace Qiniu.Storage
 
         public HttpResult UploadFile(string localFile, string key, string token, PutExtra extra)
         {
-            return Upload.Check(localFile, token);
+            return Upload.File(_config, localFile, key, token, extra);
         }
 
         public HttpResult UploadStream(Stream stream, string key, string token, PutExtra extra)
         {
             if (stream == null || !stream.CanRead)
                 return HttpResult.NoAnswer("The stream cannot be read.");
-            return Upload.Check(token);
+            return Upload.Check(token) ?? Upload.Send(_config, stream, key, token, extra);
         }
     }
 
