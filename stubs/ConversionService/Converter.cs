@@ -162,9 +162,64 @@ namespace ConversionService
             return output.ToArray();
         }
 
+        private const string P = "http://schemas.openxmlformats.org/presentationml/2006/main";
+        private const string Ad = "http://schemas.openxmlformats.org/drawingml/2006/main";
+        private const string R = "http://schemas.openxmlformats.org/officeDocument/2006/relationships";
+
+        /// <summary>
+        /// One slide a page, its lines in one text box, on a blank master and layout.
+        /// </summary>
         private static byte[] WritePptx(List<List<string>> pages)
         {
-            throw new NotSupportedException("Cannot write .pptx files.");
+            var output = new MemoryStream();
+            using (var deck = PresentationDocument.Create(output, PresentationDocumentType.Presentation))
+            {
+                PresentationPart presentation = deck.AddPresentationPart();
+                SlideMasterPart master = presentation.AddNewPart<SlideMasterPart>();
+                SlideLayoutPart layout = master.AddNewPart<SlideLayoutPart>();
+                layout.AddPart(master);
+                ThemePart theme = master.AddNewPart<ThemePart>();
+                presentation.AddPart(theme);
+                Feed(theme, $@"<a:theme xmlns:a=""{Ad}"" name=""Plain""><a:themeElements><a:clrScheme name=""Plain"">" +
+                    string.Concat(new[] { "dk1", "lt1", "dk2", "lt2", "accent1", "accent2", "accent3", "accent4", "accent5", "accent6", "hlink", "folHlink" }
+                        .Select((n, i) => $@"<a:{n}><a:srgbClr val=""{(i % 2 == 0 ? "000000" : "FFFFFF")}""/></a:{n}>")) +
+                    @"</a:clrScheme><a:fontScheme name=""Plain""><a:majorFont><a:latin typeface=""Arial""/><a:ea typeface=""""/><a:cs typeface=""""/></a:majorFont>" +
+                    @"<a:minorFont><a:latin typeface=""Arial""/><a:ea typeface=""""/><a:cs typeface=""""/></a:minorFont></a:fontScheme><a:fmtScheme name=""Plain"">" +
+                    Repeat("fillStyleLst", @"<a:solidFill><a:schemeClr val=""phClr""/></a:solidFill>") +
+                    Repeat("lnStyleLst", @"<a:ln w=""9525""><a:solidFill><a:schemeClr val=""phClr""/></a:solidFill></a:ln>") +
+                    Repeat("effectStyleLst", "<a:effectStyle><a:effectLst/></a:effectStyle>") +
+                    Repeat("bgFillStyleLst", @"<a:solidFill><a:schemeClr val=""phClr""/></a:solidFill>") +
+                    "</a:fmtScheme></a:themeElements></a:theme>");
+                Feed(layout, $@"<p:sldLayout xmlns:p=""{P}"" xmlns:a=""{Ad}"" xmlns:r=""{R}"" type=""blank""><p:cSld name=""Blank"">{Tree("")}</p:cSld></p:sldLayout>");
+                Feed(master, $@"<p:sldMaster xmlns:p=""{P}"" xmlns:a=""{Ad}"" xmlns:r=""{R}""><p:cSld>{Tree("")}</p:cSld>" +
+                    @"<p:clrMap bg1=""lt1"" tx1=""dk1"" bg2=""lt2"" tx2=""dk2"" accent1=""accent1"" accent2=""accent2"" accent3=""accent3"" accent4=""accent4"" accent5=""accent5"" accent6=""accent6"" hlink=""hlink"" folHlink=""folHlink""/>" +
+                    $@"<p:sldLayoutIdLst><p:sldLayoutId id=""2147483649"" r:id=""{master.GetIdOfPart(layout)}""/></p:sldLayoutIdLst></p:sldMaster>");
+                var slideIds = new StringBuilder();
+                for (int i = 0; i < pages.Count; i++)
+                {
+                    SlidePart slide = presentation.AddNewPart<SlidePart>();
+                    slide.AddPart(layout);
+                    string paragraphs = string.Concat(pages[i].Select(line => $"<a:p><a:r><a:t>{WebUtility.HtmlEncode(line)}</a:t></a:r></a:p>"));
+                    string box = $@"<p:sp><p:nvSpPr><p:cNvPr id=""2"" name=""Text""/><p:cNvSpPr txBox=""1""/><p:nvPr/></p:nvSpPr><p:spPr><a:xfrm><a:off x=""457200"" y=""457200""/><a:ext cx=""8229600"" cy=""5943600""/></a:xfrm><a:prstGeom prst=""rect""><a:avLst/></a:prstGeom></p:spPr>" +
+                        $"<p:txBody><a:bodyPr/><a:lstStyle/>{(paragraphs.Length > 0 ? paragraphs : "<a:p/>")}</p:txBody></p:sp>";
+                    Feed(slide, $@"<p:sld xmlns:p=""{P}"" xmlns:a=""{Ad}"" xmlns:r=""{R}""><p:cSld>{Tree(box)}</p:cSld></p:sld>");
+                    slideIds.Append($@"<p:sldId id=""{256 + i}"" r:id=""{presentation.GetIdOfPart(slide)}""/>");
+                }
+                Feed(presentation, $@"<p:presentation xmlns:p=""{P}"" xmlns:a=""{Ad}"" xmlns:r=""{R}""><p:sldMasterIdLst><p:sldMasterId id=""2147483648"" r:id=""{presentation.GetIdOfPart(master)}""/></p:sldMasterIdLst>" +
+                    $@"<p:sldIdLst>{slideIds}</p:sldIdLst><p:sldSz cx=""9144000"" cy=""6858000""/><p:notesSz cx=""6858000"" cy=""9144000""/></p:presentation>");
+            }
+            return output.ToArray();
+        }
+
+        private static string Tree(string shapes) =>
+            @"<p:spTree><p:nvGrpSpPr><p:cNvPr id=""1"" name=""""/><p:cNvGrpSpPr/><p:nvPr/></p:nvGrpSpPr><p:grpSpPr/>" + shapes + "</p:spTree>";
+
+        private static string Repeat(string list, string item) => $"<a:{list}>{item}{item}{item}</a:{list}>";
+
+        private static void Feed(OpenXmlPart part, string xml)
+        {
+            using (var stream = new MemoryStream(Encoding.UTF8.GetBytes(xml)))
+                part.FeedData(stream);
         }
     }
 }
