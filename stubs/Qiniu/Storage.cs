@@ -1,9 +1,9 @@
 // Stand-in for the outside library Qiniu (see Util.cs): upload settings, put policy, uploaders and
 // download links. Every upload checks what it can here (file, token), then sends the file as a
 // form (token, key, file) to the zone's upload host, http(s)://up-<zone>.qiniu.com, through the
-// HTTP proxy setting; the storage service can't be had, so without a proxy that serves that host
-// (stubs/ConversionService) the upload fails (Code -1). The links and the resume record's name are
-// built for real.
+// HTTP proxy setting. The storage service can't be had: with no proxy nothing is sent, and without
+// a proxy that serves that host (stubs/ConversionService) the upload fails (Code -1). The links and
+// the resume record's name are built for real.
 using System;
 using System.IO;
 using System.Net;
@@ -99,6 +99,8 @@ namespace Qiniu.Storage
 
     internal static class Upload
     {
+        internal const string Unreachable = "The storage service cannot be reached from here; nothing was uploaded.";
+
         internal static HttpResult Check(string filePath, string token)
         {
             if (filePath != null && !System.IO.File.Exists(filePath))
@@ -132,9 +134,14 @@ namespace Qiniu.Storage
             Text($"--{boundary}\r\nContent-Disposition: form-data; name=\"file\"; filename=\"{key}\"\r\nContent-Type: application/octet-stream\r\n\r\n");
             data.CopyTo(body);
             Text($"\r\n--{boundary}--\r\n");
+            var uploadUri = new Uri($"{(config.UseHttps ? "https" : "http")}://up-{config.Zone.RegionId}.qiniu.com/");
+            // The service itself can't be had: only a proxy (the conversion service stand-in) may answer.
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            if (proxy == null || proxy.IsBypassed(uploadUri))
+                return HttpResult.NoAnswer(Unreachable);
             try
             {
-                var request = (HttpWebRequest)WebRequest.Create($"{(config.UseHttps ? "https" : "http")}://up-{config.Zone.RegionId}.qiniu.com/");
+                var request = (HttpWebRequest)WebRequest.Create(uploadUri);
                 request.Method = "POST";
                 request.ContentType = "multipart/form-data; boundary=" + boundary;
                 request.ContentLength = body.Length;
