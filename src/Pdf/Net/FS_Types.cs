@@ -23,6 +23,14 @@ public struct FS_COLOR
     }
 
     public uint ToArgb() => (uint)(((A & 0xFF) << 24) | ((R & 0xFF) << 16) | ((G & 0xFF) << 8) | (B & 0xFF));
+
+    public static bool operator ==(FS_COLOR a, FS_COLOR b) => a.A == b.A && a.R == b.R && a.G == b.G && a.B == b.B;
+
+    public static bool operator !=(FS_COLOR a, FS_COLOR b) => !(a == b);
+
+    public override bool Equals(object obj) => obj is FS_COLOR other && this == other;
+
+    public override int GetHashCode() => (int)ToArgb();
 }
 
 /// <summary>

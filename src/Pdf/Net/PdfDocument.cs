@@ -70,6 +70,16 @@ public class PdfDocument : IDisposable
         set => _producer = value;
     }
 
+    /// <summary>A new document without pages (FPDF_CreateNewDocument).</summary>
+    public static PdfDocument CreateDocument()
+    {
+        PdfCommon.Initialize();
+        lock (PdfCommon.SyncRoot)
+        {
+            return new PdfDocument(Pdfium.FPDF_CreateNewDocument(), IntPtr.Zero, null, null);
+        }
+    }
+
     /// <summary>Reads the file and closes it again: the document works on its copy in memory.</summary>
     public static PdfDocument Load(string path, PdfForms forms = null, string password = null)
     {
@@ -231,7 +241,10 @@ public class PdfDocument : IDisposable
             FormFill?.Detach();
             Pdfium.FPDF_CloseDocument(Handle);
             Handle = IntPtr.Zero;
-            Marshal.FreeHGlobal(_data);
+            if (_data != IntPtr.Zero)
+            {
+                Marshal.FreeHGlobal(_data);
+            }
             _data = IntPtr.Zero;
             _stream?.Dispose();
             _stream = null;

@@ -14,6 +14,8 @@ public class PdfPage : IDisposable
 {
     private IntPtr _handle;
     private PdfText _text;
+    private PageRotate _originalRotation;
+    private bool _opened;
 
     internal PdfPage(PdfDocument document, int pageIndex)
     {
@@ -23,7 +25,17 @@ public class PdfPage : IDisposable
 
     public PdfDocument Document { get; }
 
-    public int PageIndex { get; }
+    public int PageIndex { get; internal set; }
+
+    /// <summary>The /Rotate the page had when it was first opened.</summary>
+    public PageRotate OriginalRotation
+    {
+        get
+        {
+            _ = Handle;
+            return _originalRotation;
+        }
+    }
 
     internal IntPtr Handle
     {
@@ -38,6 +50,11 @@ public class PdfPage : IDisposable
                     if (_handle == IntPtr.Zero)
                     {
                         throw new PdfiumException(Pdfium.FPDF_GetLastError(), "Page " + PageIndex + " could not be loaded.");
+                    }
+                    if (!_opened)
+                    {
+                        _opened = true;
+                        _originalRotation = (PageRotate)Pdfium.FPDFPage_GetRotation(_handle);
                     }
                     if (Document.FormFill?.Handle is IntPtr form && form != IntPtr.Zero)
                     {
@@ -121,6 +138,112 @@ public class PdfPage : IDisposable
         {
             graphics.Restore(state);
         }
+    }
+
+    /// <summary>
+    /// Turns a pixel of a view showing the page at (x, y), width by height, into page points (FPDF_DeviceToPage).
+    /// </summary>
+    public FS_POINTF DeviceToPage(int x, int y, int width, int height, int deviceX, int deviceY)
+    {
+        lock (PdfCommon.SyncRoot)
+        {
+            Pdfium.FPDF_DeviceToPage(Handle, x, y, width, height, 0, deviceX, deviceY, out double px, out double py);
+            return new FS_POINTF((float)px, (float)py);
+        }
+    }
+
+    /// <summary>Turns page points into a pixel of a view showing the page at (x, y), width by height (FPDF_PageToDevice).</summary>
+    public System.Drawing.Point PageToDevice(int x, int y, int width, int height, float pageX, float pageY)
+    {
+        lock (PdfCommon.SyncRoot)
+        {
+            Pdfium.FPDF_PageToDevice(Handle, x, y, width, height, 0, pageX, pageY, out int dx, out int dy);
+            return new System.Drawing.Point(dx, dy);
+        }
+    }
+
+    /// <summary>
+    /// Places <paramref name="image"/> on the page, scaled into <paramref name="rect"/> (page points), and writes the
+    /// page's content stream again.
+    /// </summary>
+    public void AddImage(Bitmap image, FS_RECTF rect)
+    {
+        using var bitmap = new PdfBitmap(image.Width, image.Height, BitmapFormats.BGRA);
+        using (var g = Graphics.FromImage(bitmap.Image))
+        {
+            g.Clear(Color.White);
+            g.DrawImage(image, 0, 0, image.Width, image.Height);
+        }
+        lock (PdfCommon.SyncRoot)
+        {
+            IntPtr obj = Pdfium.FPDFPageObj_NewImageObj(Document.Handle);
+            IntPtr page = Handle;
+            Pdfium.FPDFImageObj_SetBitmap(IntPtr.Zero, 0, obj, bitmap.Handle);
+            Pdfium.FPDFPageObj_Transform(obj, rect.right - rect.left, 0, 0, rect.top - rect.bottom, rect.left, rect.bottom);
+            Pdfium.FPDFPage_InsertObject(page, obj);
+            GenerateContent();
+        }
+    }
+
+    /// <summary>
+    /// Writes <paramref name="text"/> on the page in one of the 14 standard fonts (Helvetica unless
+    /// <paramref name="font"/> names another, e.g. "Helvetica-Bold"), its baseline starting at (x, y) in page points,
+    /// and writes the page's content stream again.
+    /// </summary>
+    public void AddText(string text, float x, float y, float fontSize, FS_COLOR color, string font = "Helvetica")
+    {
+        lock (PdfCommon.SyncRoot)
+        {
+            IntPtr obj = Pdfium.FPDFPageObj_NewTextObj(Document.Handle, font, fontSize);
+            Pdfium.FPDFText_SetText(obj, text);
+            Pdfium.FPDFPageObj_SetFillColor(obj, (uint)color.R, (uint)color.G, (uint)color.B, (uint)color.A);
+            Pdfium.FPDFPageObj_Transform(obj, 1, 0, 0, 1, x, y);
+            Pdfium.FPDFPage_InsertObject(Handle, obj);
+            GenerateContent();
+        }
+    }
+
+    /// <summary>
+    /// Replaces <paramref name="count"/> characters of the page text from <paramref name="index"/> with
+    /// <paramref name="replacement"/> in the text object that holds them, and writes the content stream again. False
+    /// when the characters are not all in one text object.
+    /// </summary>
+    public bool ReplaceText(int index, int count, string replacement)
+    {
+        lock (PdfCommon.SyncRoot)
+        {
+            IntPtr textPage = Text.Handle;
+            IntPtr obj = Pdfium.FPDFText_GetTextObject(textPage, index);
+            if (obj == IntPtr.Zero || Pdfium.FPDFText_GetTextObject(textPage, index + count - 1) != obj)
+            {
+                return false;
+            }
+            int start = index;
+            while (start > 0 && Pdfium.FPDFText_GetTextObject(textPage, start - 1) == obj)
+            {
+                start--;
+            }
+            string whole = Text.GetText(start, index - start + count);
+            int length = (int)(ulong)Pdfium.FPDFTextObj_GetText(obj, textPage, null, UIntPtr.Zero);
+            var buffer = new byte[length];
+            Pdfium.FPDFTextObj_GetText(obj, textPage, buffer, (UIntPtr)(uint)length);
+            string text = System.Text.Encoding.Unicode.GetString(buffer, 0, Math.Max(0, length - 2));
+            string before = whole.Substring(0, index - start);
+            if (!text.StartsWith(before, StringComparison.Ordinal) || text.Length < before.Length + count)
+            {
+                return false;
+            }
+            Pdfium.FPDFText_SetText(obj, before + replacement + text.Substring(before.Length + count));
+            GenerateContent();
+            return true;
+        }
+    }
+
+    private void GenerateContent()
+    {
+        Pdfium.FPDFPage_GenerateContent(Handle);
+        _text?.Close();
+        _text = null;
     }
 
     /// <summary>Closes the PDFium page so the next use reads it again from the document.</summary>

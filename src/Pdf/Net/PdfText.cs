@@ -58,6 +58,14 @@ public class PdfText
         return new PdfTextInfo(GetText(index, count), new ReadOnlyList<FS_RECTF>(rects));
     }
 
+    internal IntPtr Handle => _handle;
+
+    /// <summary>The index of the character at (x, y) in page points, within the tolerances; -1 where there is none.</summary>
+    public int GetCharIndexAtPos(float x, float y, float xTolerance, float yTolerance)
+    {
+        lock (PdfCommon.SyncRoot) { return Pdfium.FPDFText_GetCharIndexAtPos(_handle, x, y, xTolerance, yTolerance); }
+    }
+
     /// <summary>Starts a search for <paramref name="text"/> from character <paramref name="startIndex"/> (FPDFText_FindStart).</summary>
     public PdfFind Find(string text, FindFlags flags, int startIndex)
     {

@@ -91,4 +91,42 @@ internal static class Pdfium
     [DllImport(Lib, CallingConvention = Conv)] public static extern void FORM_OnAfterLoadPage(IntPtr page, IntPtr form);
     [DllImport(Lib, CallingConvention = Conv)] public static extern void FORM_OnBeforeClosePage(IntPtr page, IntPtr form);
     [DllImport(Lib, CallingConvention = Conv)] public static extern void FPDF_FFLDraw(IntPtr form, IntPtr bitmap, IntPtr page, int startX, int startY, int sizeX, int sizeY, int rotate, int flags);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFPage_New(IntPtr document, int pageIndex, double width, double height);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern void FPDFPage_Delete(IntPtr document, int pageIndex);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDF_MovePages(IntPtr document, int[] pageIndices, UIntPtr length, int destPageIndex);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDF_CreateNewDocument();
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDF_ImportPagesByIndex(IntPtr destDoc, IntPtr srcDoc, int[] pageIndices, UIntPtr length, int index);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFPage_GenerateContent(IntPtr page);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFPage_CountObjects(IntPtr page);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFPage_GetObject(IntPtr page, int index);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFPageObj_GetType(IntPtr pageObject);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern void FPDFPage_InsertObject(IntPtr page, IntPtr pageObject);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern void FPDFPageObj_Transform(IntPtr pageObject, double a, double b, double c, double d, double e, double f);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFPageObj_SetFillColor(IntPtr pageObject, uint r, uint g, uint b, uint a);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFPageObj_NewImageObj(IntPtr document);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFImageObj_SetBitmap(IntPtr pages, int count, IntPtr imageObject, IntPtr bitmap);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFPageObj_NewTextObj(IntPtr document, [MarshalAs(UnmanagedType.LPStr)] string font, float fontSize);
+    [DllImport(Lib, CallingConvention = Conv, CharSet = CharSet.Unicode)] public static extern int FPDFText_SetText(IntPtr textObject, string text);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFText_GetTextObject(IntPtr textPage, int index);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern UIntPtr FPDFTextObj_GetText(IntPtr textObject, IntPtr textPage, byte[] buffer, UIntPtr length);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFText_GetCharIndexAtPos(IntPtr textPage, double x, double y, double xTolerance, double yTolerance);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDF_DeviceToPage(IntPtr page, int startX, int startY, int sizeX, int sizeY, int rotate, int deviceX, int deviceY, out double pageX, out double pageY);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDF_PageToDevice(IntPtr page, int startX, int startY, int sizeX, int sizeY, int rotate, double pageX, double pageY, out int deviceX, out int deviceY);
+
+    [StructLayout(LayoutKind.Sequential)]
+    public struct FS_QUADPOINTSF
+    {
+        public float x1, y1, x2, y2, x3, y3, x4, y4;
+    }
+
+    [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFPage_CreateAnnot(IntPtr page, int subtype);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFPage_RemoveAnnot(IntPtr page, int index);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFAnnot_GetSubtype(IntPtr annot);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFAnnot_SetRect(IntPtr annot, ref FS_RECTF rect);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFAnnot_GetRect(IntPtr annot, out FS_RECTF rect);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFAnnot_SetColor(IntPtr annot, int type, uint r, uint g, uint b, uint a);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFAnnot_SetBorder(IntPtr annot, float horizontalRadius, float verticalRadius, float borderWidth);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFAnnot_AppendAttachmentPoints(IntPtr annot, ref FS_QUADPOINTSF quadPoints);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFAnnot_AddInkStroke(IntPtr annot, FS_POINTF[] points, UIntPtr pointCount);
+    [DllImport(Lib, CallingConvention = Conv, CharSet = CharSet.Unicode)] public static extern int FPDFAnnot_SetStringValue(IntPtr annot, [MarshalAs(UnmanagedType.LPStr)] string key, [MarshalAs(UnmanagedType.LPWStr)] string value);
 }

@@ -1,0 +1,92 @@
+using System.Linq;
+using PDFConverter.Pdf.Enums;
+using PDFConverter.Pdf.Net;
+using PDFConverter.Pdf.Wpf.Transactions;
+using Xunit;
+
+namespace PDFConverter.Tests
+{
+    // The editor's page transactions (insert, rotate, move, delete) done on the engine, saved, reloaded, then undone.
+    public class PdfEditorTransactionTests
+    {
+        private static PdfDocument SaveAndReload(PdfDocument doc)
+        {
+            string path = TestPdf.TempPath(".pdf");
+            doc.Save(path, SaveFlags.NoIncremental);
+            return PdfDocument.Load(path);
+        }
+
+        private static float[] Widths(PdfDocument doc) => doc.Pages.Select(p => p.Width).ToArray();
+
+        [Fact]
+        public void PageTransactionsSaveAndUndo()
+        {
+            using var doc = PdfDocument.Load(TestPdf.Write(TestPdf.TempPath(".pdf")));
+            var transactions = new ITransaction[]
+            {
+                new InsertPageTransaction(1, new FS_SIZEF(100, 150)),   // 612, 100, 300
+                new RotatePagesTransaction(new[] { 2 }, PageRotate.Rotate90),
+                new PageIndexChangedTransaction(0, 3),                // 100, 300, 612: page 1 goes to the end
+                new DeletePagesTransaction(new[] { 0 }),               // 300, 612
+            };
+            foreach (var transaction in transactions)
+            {
+                transaction.Do(doc);
+            }
+            using (var saved = SaveAndReload(doc))
+            {
+                // The turned 300 x 400 page shows 400 wide; the text page kept its text after the move.
+                Assert.Equal(new[] { 400f, 612f }, Widths(saved));
+                Assert.Equal(PageRotate.Rotate90, saved.Pages[0].Rotation);
+                Assert.Equal("Hello PDFium engine", saved.Pages[1].Text.GetText().Trim());
+            }
+
+            foreach (var transaction in transactions.Reverse())
+            {
+                transaction.Undo(doc);
+            }
+            using (var undone = SaveAndReload(doc))
+            {
+                Assert.Equal(new[] { 612f, 300f }, Widths(undone));
+                Assert.Equal(PageRotate.Normal, undone.Pages[1].Rotation);
+                Assert.Equal("Hello PDFium engine", undone.Pages[0].Text.GetText().Trim());
+            }
+
+            // A page deleted and put back by undo keeps its content.
+            var delete = new DeletePagesTransaction(new[] { 0 });
+            delete.Do(doc);
+            Assert.Single(doc.Pages);
+            delete.Undo(doc);
+            Assert.Equal("Hello PDFium engine", doc.Pages[0].Text.GetText().Trim());
+            delete.Dispose();
+        }
+
+        [Fact]
+        public void AnnotationAndTextEditsReachTheFile()
+        {
+            using var doc = PdfDocument.Load(TestPdf.Write(TestPdf.TempPath(".pdf")));
+            var page = doc.Pages[0];
+            using (var find = page.Text.Find("PDFium", FindFlags.None, 0))
+            {
+                Assert.True(find.FindNext());
+                var rect = page.Text.GetTextInfo(find.CharIndex, find.CharsCount).Rects[0];
+                var highlight = new AddAnnotationTransaction(0, p => p.Annots.Add(AnnotationTypes.Highlight, rect, new FS_COLOR(255, 255, 0)));
+                highlight.Do(doc);
+                // Undo takes the annotation away again; doing it once more leaves one.
+                highlight.Undo(doc);
+                Assert.Equal(0, page.Annots.Count);
+                highlight.Do(doc);
+                Assert.True(page.ReplaceText(find.CharIndex, find.CharsCount, "edited"));
+            }
+            // Characters that lie in no single text object are refused.
+            Assert.False(page.ReplaceText(0, 500, "x"));
+            page.AddText("Added line", 72, 600, 12, new FS_COLOR(0, 0, 0));
+
+            using var saved = SaveAndReload(doc);
+            Assert.Equal(AnnotationTypes.Highlight, saved.Pages[0].Annots.Single().Subtype);
+            string text = saved.Pages[0].Text.GetText();
+            Assert.Contains("Hello edited engine", text);
+            Assert.Contains("Added line", text);
+        }
+    }
+}
