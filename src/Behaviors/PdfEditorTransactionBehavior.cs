@@ -45,6 +45,7 @@ namespace PDFConverter.Behaviors
             base.OnAttached();
             base.AssociatedObject.CanUndoChanged += AssociatedObject_CanUndoChanged;
             base.AssociatedObject.CanRedoChanged += AssociatedObject_CanRedoChanged;
+            PushTransactionAction = base.AssociatedObject.PushTransaction;
         }
 
         protected override void OnDetaching()

@@ -2114,16 +2114,16 @@ public class PdfDocumentEditorViewModel : ObservableObject, IUACDrag, IDisposabl
         printWindow.ShowDialog();
     }
     #region 编辑工具
-    public HighlightEditTool HighlightEditTool { get; }
-    public LineDrawEditTool LineDrawEditTool { get; }
-    public TextEditTool TextEditTool { get; }
-    public TextAndImageEditTool TextAreaEditTool { get; }
-    public CircleDrawEditTool CircleDrawEditTool { get; }
-    public SquareDrawEditTool SquareDrawEditTool { get; }
-    public InkDrawEditTool InkDrawEditTool { get; }
-    public AddTextAnnotationEditTool AddTextAnnotationEditTool { get; }
-    public EraserEditTool EraserEditTool { get; }
-    public ImageEditTool ImageEditTool { get; }
+    public HighlightEditTool HighlightEditTool { get; } = new HighlightEditTool();
+    public LineDrawEditTool LineDrawEditTool { get; } = new LineDrawEditTool();
+    public TextEditTool TextEditTool { get; } = new TextEditTool();
+    public TextAndImageEditTool TextAreaEditTool { get; } = new TextAndImageEditTool();
+    public CircleDrawEditTool CircleDrawEditTool { get; } = new CircleDrawEditTool();
+    public SquareDrawEditTool SquareDrawEditTool { get; } = new SquareDrawEditTool();
+    public InkDrawEditTool InkDrawEditTool { get; } = new InkDrawEditTool();
+    public AddTextAnnotationEditTool AddTextAnnotationEditTool { get; } = new AddTextAnnotationEditTool();
+    public EraserEditTool EraserEditTool { get; } = new EraserEditTool();
+    public ImageEditTool ImageEditTool { get; } = new ImageEditTool();
     public SelectEditTool SelectionEditTool { get; private set; }
 
     private bool _isEditMode;

@@ -31,7 +31,7 @@ namespace PDFConverter.Pdf.Wpf.Controls
         public static readonly DependencyProperty EditToolProperty = DependencyProperty.Register(nameof(EditTool), typeof(IEditTool), typeof(PdfEditor), new PropertyMetadata(null, (d, e) => ((PdfEditor)d).OnEditToolChanged((IEditTool)e.OldValue, (IEditTool)e.NewValue)));
         public static readonly DependencyProperty ViewModeProperty = DependencyProperty.Register(nameof(ViewMode), typeof(ViewModes), typeof(PdfEditor), new PropertyMetadata(ViewModes.SingleContinuous, (d, e) => ((PdfEditor)d).UpdateDocLayout()));
         public static readonly DependencyProperty SizeModeProperty = DependencyProperty.Register(nameof(SizeMode), typeof(SizeModes), typeof(PdfEditor), new PropertyMetadata(SizeModes.FitWidth, (d, e) => ((PdfEditor)d).UpdateDocLayout()));
-        public static readonly DependencyProperty ZoomProperty = DependencyProperty.Register(nameof(Zoom), typeof(double), typeof(PdfEditor), new FrameworkPropertyMetadata(1d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((PdfEditor)d).UpdateDocLayout()));
+        public static readonly DependencyProperty ZoomProperty = DependencyProperty.Register(nameof(Zoom), typeof(double), typeof(PdfEditor), new FrameworkPropertyMetadata(100d, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((PdfEditor)d).UpdateDocLayout()));
         public static readonly DependencyProperty CurrentIndexProperty = DependencyProperty.Register(nameof(CurrentIndex), typeof(int), typeof(PdfEditor), new FrameworkPropertyMetadata(0, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, (d, e) => ((PdfEditor)d).OnCurrentIndexChanged()));
         public static readonly DependencyProperty PageBackColorProperty = DependencyProperty.Register(nameof(PageBackColor), typeof(Color), typeof(PdfEditor), new PropertyMetadata(Colors.White, (d, e) => ((PdfEditor)d).ClearRenderBuffer()));
         public static readonly DependencyProperty PageBorderColorProperty = DependencyProperty.Register(nameof(PageBorderColor), typeof(Color), typeof(PdfEditor), new PropertyMetadata(Colors.LightGray, (d, e) => ((PdfEditor)d).UpdateDocLayout()));
@@ -99,7 +99,7 @@ namespace PDFConverter.Pdf.Wpf.Controls
             set => SetValue(SizeModeProperty, value);
         }
 
-        /// <summary>Scale in <see cref="SizeModes.Zoom"/>: 1 shows a page at its size (72 points an inch).</summary>
+        /// <summary>Scale in percent in <see cref="SizeModes.Zoom"/>: 100 shows a page at its size (72 points an inch).</summary>
         public double Zoom
         {
             get => (double)GetValue(ZoomProperty);
@@ -275,7 +275,7 @@ namespace PDFConverter.Pdf.Wpf.Controls
         {
             if (SizeMode == SizeModes.Zoom || document.Pages.Count == 0)
             {
-                return Zoom > 0 ? Zoom : 1;
+                return Zoom > 0 ? Zoom / 100 : 1;
             }
             var page = document.Pages[Math.Min(Math.Max(CurrentIndex, 0), document.Pages.Count - 1)];
             int perRow = ViewMode.HasFlag(ViewModes.Double) ? 2 : 1;
