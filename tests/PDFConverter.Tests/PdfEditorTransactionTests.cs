@@ -1,6 +1,7 @@
 using System.Linq;
 using PDFConverter.Pdf.Enums;
 using PDFConverter.Pdf.Net;
+using PDFConverter.Pdf.Wpf.Extensions;
 using PDFConverter.Pdf.Wpf.Transactions;
 using Xunit;
 
@@ -87,6 +88,21 @@ namespace PDFConverter.Tests
             string text = saved.Pages[0].Text.GetText();
             Assert.Contains("Hello edited engine", text);
             Assert.Contains("Added line", text);
+        }
+
+        [Fact]
+        public void ImagePageIsOnlyAPageOfImages()
+        {
+            // The print code prints such pages as images (XPDFPrintDocument.IsImagePage).
+            using var doc = PdfDocument.Load(TestPdf.Write(TestPdf.TempPath(".pdf")));
+            var scan = doc.Pages.Insert(2, 200, 100);
+            Assert.False(scan.IsImagePage());
+            using (var image = new System.Drawing.Bitmap(20, 10))
+            {
+                scan.AddImage(image, new FS_RECTF(0, 100, 200, 0));
+            }
+            Assert.True(scan.IsImagePage());
+            Assert.False(doc.Pages[0].IsImagePage());
         }
     }
 }
