@@ -2114,16 +2114,16 @@ public class PdfDocumentEditorViewModel : ObservableObject, IUACDrag, IDisposabl
         printWindow.ShowDialog();
     }
     #region 编辑工具
-    public HighlightEditTool HighlightEditTool { get; }
-    public LineDrawEditTool LineDrawEditTool { get; }
-    public TextEditTool TextEditTool { get; }
-    public TextAndImageEditTool TextAreaEditTool { get; }
-    public CircleDrawEditTool CircleDrawEditTool { get; }
-    public SquareDrawEditTool SquareDrawEditTool { get; }
-    public InkDrawEditTool InkDrawEditTool { get; }
-    public AddTextAnnotationEditTool AddTextAnnotationEditTool { get; }
-    public EraserEditTool EraserEditTool { get; }
-    public ImageEditTool ImageEditTool { get; }
+    public HighlightEditTool HighlightEditTool { get; } = new HighlightEditTool();
+    public LineDrawEditTool LineDrawEditTool { get; } = new LineDrawEditTool();
+    public TextEditTool TextEditTool { get; } = new TextEditTool();
+    public TextAndImageEditTool TextAreaEditTool { get; } = new TextAndImageEditTool();
+    public CircleDrawEditTool CircleDrawEditTool { get; } = new CircleDrawEditTool();
+    public SquareDrawEditTool SquareDrawEditTool { get; } = new SquareDrawEditTool();
+    public InkDrawEditTool InkDrawEditTool { get; } = new InkDrawEditTool();
+    public AddTextAnnotationEditTool AddTextAnnotationEditTool { get; } = new AddTextAnnotationEditTool();
+    public EraserEditTool EraserEditTool { get; } = new EraserEditTool();
+    public ImageEditTool ImageEditTool { get; } = new ImageEditTool();
     public SelectEditTool SelectionEditTool { get; private set; }
 
     private bool _isEditMode;
@@ -2211,10 +2211,10 @@ public class PdfDocumentEditorViewModel : ObservableObject, IUACDrag, IDisposabl
             OnPropertyChanged(nameof(DrawWidth));
             if (value > 0)
             {
-                InkDrawEditTool.Width = Convert.ToSingle(value);
-                LineDrawEditTool.Width = Convert.ToSingle(value);
-                CircleDrawEditTool.Width = Convert.ToSingle(value);
-                SquareDrawEditTool.Width = Convert.ToSingle(value);
+                InkDrawEditTool.Width = System.Convert.ToSingle(value);
+                LineDrawEditTool.Width = System.Convert.ToSingle(value);
+                CircleDrawEditTool.Width = System.Convert.ToSingle(value);
+                SquareDrawEditTool.Width = System.Convert.ToSingle(value);
             }
         }
     }
@@ -2242,7 +2242,7 @@ public class PdfDocumentEditorViewModel : ObservableObject, IUACDrag, IDisposabl
         {
             _drawFontSize = value;
             OnPropertyChanged(nameof(DrawFontSize));
-            TextEditTool.FontSize = Convert.ToSingle(value);
+            TextEditTool.FontSize = System.Convert.ToSingle(value);
         }
     }
 
