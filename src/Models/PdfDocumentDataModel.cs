@@ -314,7 +314,12 @@ namespace PDFConverter.Models
             //使用 PdfSharp 绘图设备准备在这个新页绘制
             XGraphics xGraphics = XGraphics.FromPdfPage(pdfPage);
             //把需要绘制的 bitmapSource 转化为 PDF 可用的 Image
-            XImage xImage = XImage.FromBitmapSource(bitmapSource);
+            var encoder = new PngBitmapEncoder();
+            encoder.Frames.Add(BitmapFrame.Create(bitmapSource));
+            var imageStream = new MemoryStream();
+            encoder.Save(imageStream);
+            imageStream.Position = 0;
+            XImage xImage = XImage.FromStream(imageStream);
             //写入图像
             xGraphics.DrawImage(xImage, 0, 0);
 

@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using PDFConverter.Extension;
-using PDFConverter.Models.data;
 using PDFConverter.Pdf;
 using PDFConverter.Pdf.Net;
 using PDFConverter.Pdf.Wpf.Controls;

@@ -16,7 +16,6 @@ using PDFConverter.Utils;
 using PdfSharp.Pdf;
 using PdfSharp.Pdf.IO;
 using PDFConverter.Tool;
-using PDFConverter.Tool.Configs;
 using Torlavex.UI.ReachFramework.Utils;
 using PDFConverter.Services;
 using PDFConverter.Views.ToolView;
@@ -132,7 +131,7 @@ namespace PDFConverter.ViewModel.PDFDoc
 
             if (!IsPreview())
             {
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
             }
             
         }
@@ -166,7 +165,7 @@ namespace PDFConverter.ViewModel.PDFDoc
 
             if (!IsPreview())
             {
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
             }
 
 
@@ -200,7 +199,7 @@ namespace PDFConverter.ViewModel.PDFDoc
 
             if (!IsPreview())
             {
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
             }
 
             // Only the first dropped path with an allowed extension is opened; the rest are
@@ -211,7 +210,7 @@ namespace PDFConverter.ViewModel.PDFDoc
             {
                 if (!IsPreview())
                 {
-                    NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                    BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
 
                 }
 
@@ -235,7 +234,7 @@ namespace PDFConverter.ViewModel.PDFDoc
             {
                 // This reports Cancel before the dialog is shown, so a confirmed selection is also
                 // reported as Cancel.
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
             }
 
             if (m.ShowDialog() is true)
@@ -254,7 +253,7 @@ namespace PDFConverter.ViewModel.PDFDoc
             {
                 if (!IsPreview())
                 {
-                    NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                    BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
                 }
             }
         }
@@ -282,7 +281,7 @@ namespace PDFConverter.ViewModel.PDFDoc
 
             if (!IsPreview())
             {
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
             }
 
             var filePath = filePaths.Where(t => t != null).
@@ -291,7 +290,7 @@ namespace PDFConverter.ViewModel.PDFDoc
             {
                 if (!IsPreview())
                 {
-                    NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                    BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
                 }
 
                 return;
@@ -376,12 +375,12 @@ namespace PDFConverter.ViewModel.PDFDoc
 
                 CV.Instance.IsPdfOpenError = false;
 
-                NetPowAnalysisManager.ReportException(ex);
+                BelviLixAnalysisManager.ReportException(ex);
 
                 CommonMessageBox.Show("打开文件失败", CommonMessageBoxIcon.Prompt, "", "", false);
                 if (!IsPreview())
                 {
-                    NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Failed", "");
+                    BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Failed", "");
                 }
             }
         }
@@ -512,7 +511,7 @@ namespace PDFConverter.ViewModel.PDFDoc
             if (pdfDocument != null && pdfDocument.PageCount > 0)
             {
                 // Removing security before saving makes the desktop copy open without a password.
-                pdfDocument.SecuritySettings.DocumentSecurityLevel = PdfSharp.Pdf.Security.PdfDocumentSecurityLevel.None;
+                pdfDocument.SecurityHandler.SetEncryption(PdfSharp.Pdf.Security.PdfDefaultEncryption.None);
                 string s = "";
                 if (pdfDocument.CanSave(ref s))
                 {

@@ -2211,10 +2211,10 @@ public class PdfDocumentEditorViewModel : ObservableObject, IUACDrag, IDisposabl
             OnPropertyChanged(nameof(DrawWidth));
             if (value > 0)
             {
-                InkDrawEditTool.Width = Convert.ToSingle(value);
-                LineDrawEditTool.Width = Convert.ToSingle(value);
-                CircleDrawEditTool.Width = Convert.ToSingle(value);
-                SquareDrawEditTool.Width = Convert.ToSingle(value);
+                InkDrawEditTool.Width = System.Convert.ToSingle(value);
+                LineDrawEditTool.Width = System.Convert.ToSingle(value);
+                CircleDrawEditTool.Width = System.Convert.ToSingle(value);
+                SquareDrawEditTool.Width = System.Convert.ToSingle(value);
             }
         }
     }
@@ -2242,7 +2242,7 @@ public class PdfDocumentEditorViewModel : ObservableObject, IUACDrag, IDisposabl
         {
             _drawFontSize = value;
             OnPropertyChanged(nameof(DrawFontSize));
-            TextEditTool.FontSize = Convert.ToSingle(value);
+            TextEditTool.FontSize = System.Convert.ToSingle(value);
         }
     }
 

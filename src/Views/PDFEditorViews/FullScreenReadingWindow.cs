@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
+using CommunityToolkit.Mvvm.Messaging;
 
 namespace PDFConverter.Views.PDFEditorViews;
 
