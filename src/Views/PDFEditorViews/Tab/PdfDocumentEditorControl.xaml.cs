@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using Torlavex.AppBase;
 using PDFConverter.ViewModels;
 using PDFConverter.ViewModels.PDFDoc;
 
@@ -13,12 +14,12 @@ namespace PDFConverter.Views.PDFEditorViews.Tab
     {
         public PdfDocumentEditorControl()
         {
-            DataContext = new PdfDocumentEditorViewModel
-            {
-                ConvertFloatWidget = ViewModelLocator.Instance.ConvertFloat,
-                PDFCatalogueDataContext = new PDFCatalogueDataContext(),
-                PDFAnnotationContextData = new PDFAnnotationContextData(),
-            };
+            // Registered per use (Register, not RegisterSingle): every tab gets its own editor view model.
+            var viewModel = AppManager.Current.Ioc.Resolve<PdfDocumentEditorViewModel>();
+            viewModel.ConvertFloatWidget = ViewModelLocator.Instance.ConvertFloat;
+            viewModel.PDFCatalogueDataContext = new PDFCatalogueDataContext();
+            viewModel.PDFAnnotationContextData = new PDFAnnotationContextData();
+            DataContext = viewModel;
             InitializeComponent();
         }
 
