@@ -1,4 +1,3 @@
-using PDFConverter.Model;
 using System.Windows;
 using System.Windows.Controls;
 
