@@ -1,7 +1,6 @@
 using Torlavex.AppBase;
 using Torlavex.UI.Controls;
 using PDFConverter.PdfActivity.Models;
-using PDFConverter.Util;
 using System;
 using System.Windows;
 using System.Windows.Controls;

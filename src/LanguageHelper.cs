@@ -1,6 +1,6 @@
 using System.Windows;
 
-namespace PDFConverter
+namespace PDFConverter.Helper
 {
     /// <summary>
     /// The current language's text for a resource key, from the application's resources (App.xaml

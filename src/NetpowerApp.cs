@@ -33,8 +33,6 @@ using PDFConverter.API;
 using PDFConverter.Enums;
 using PDFConverter.Helper;
 using PDFConverter.Models;
-using PDFConverter.Models.Analysis;
-using PDFConverter.Models.Tools;
 using PDFConverter.Pdf.Net;
 using PDFConverter.Utils;
 using PDFConverter.ViewModels;
@@ -172,6 +170,12 @@ namespace PDFConverter
 
         protected override Window CreateMainWindow()
         {
+            // The main window and its pages bind to ViewModelLocator.Instance, which the locator's
+            // constructor sets while it registers the view models.
+            if (ViewModelLocator.Instance == null)
+            {
+                new ViewModelLocator();
+            }
             var mainWindow = new MainWindow();
 
             mainWindow.Loaded += MainWindow_Loaded1;

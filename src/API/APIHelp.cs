@@ -5,7 +5,7 @@ using System.Net;
 using System.Text;
 using Newtonsoft.Json;
 using PDFConverter.Enums;
-using PDFConverter.Qiniu.BaiduAPIHelepr;
+using static PDFConverter.Qiniu.BaiduAPIHelepr;
 using PDFConverter.Tool.Utils;
 using PDFConverter.ViewModels;
 

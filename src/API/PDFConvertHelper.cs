@@ -1,5 +1,4 @@
 using PDFConverter.Models;
-using PDFConverter.MT.PDFConvert;
 using PDFConverter.Services;
 using System;
 using System.Collections.Generic;

@@ -1,5 +1,4 @@
 using PDFConverter.API;
-using PDFConverter.Cloud.Helper.CloudConvert;
 using PDFConverter.Enums;
 using PDFConverter.Helper;
 using PDFConverter.Models;
@@ -17,9 +16,8 @@ using System.Windows;
 using Torlavex.AppBase;
 using Torlavex.AppBase.Common;
 using CommonLibrary.Models;
-using PDFConverter.Resources.Resource;
+using PDFConverter.Resources;
 using System.Net.Http;
-using PDFConverter.Helper.CloudConvert;
 using CloudApi;
 using PDFConverter.ViewModels;
 using Torlavex.Models.Response.ToolJson;

@@ -1,3 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -55,7 +61,7 @@ namespace PDFConverter.Services
                         
                         // Empty lines are dropped, so row numbers stay contiguous and do not
                         // mirror blank lines on the page.
-                        var lines = pageText.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+                        var lines = pageText.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
                         uint rowIndex = 1;
 
                         foreach (var line in lines)

@@ -1,3 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
@@ -41,7 +47,7 @@ namespace PDFConverter.Services
 
                         // Each non-empty text line becomes its own paragraph; blank lines are
                         // lost.
-                        var paragraphs = pageText.Split('\n', StringSplitOptions.RemoveEmptyEntries);
+                        var paragraphs = pageText.Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
 
                         foreach (var para in paragraphs)
                         {

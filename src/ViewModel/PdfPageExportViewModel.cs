@@ -1,3 +1,4 @@
+using GlobalConfig;
 using CommunityToolkit.Mvvm.Input;
 using PDFConverter.Enums;
 using PDFConverter.Helper;
