@@ -121,7 +121,8 @@ namespace Torlavex.AppBase
     {
         readonly List<PayTypeInfo> _payTypes = new List<PayTypeInfo>();
         GoodsConfigItem[] _goodsConfig = new GoodsConfigItem[0];
-        Func<Window> _createGoodsWindow;
+        // object, not Window: a field of a WPF type would keep AppManager from loading where WPF is missing (Mono).
+        Func<object> _createGoodsWindow;
         Func<GoodsObservableObjects> _createGoodsViewModel;
 
         internal PaymentManager()
@@ -199,7 +200,7 @@ namespace Torlavex.AppBase
             {
                 return;
             }
-            var window = _createGoodsWindow();
+            var window = (Window)_createGoodsWindow();
             vm.Window = window;
             window.DataContext = vm;
             if (owner != null && owner.IsLoaded)

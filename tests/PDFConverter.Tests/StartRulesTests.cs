@@ -1,0 +1,53 @@
+using System;
+using PDFConverter.Helper;
+using Torlavex.AppBase;
+using Torlavex.AppBase.Pay;
+using Xunit;
+
+namespace PDFConverter.Tests
+{
+    // The start's non-WPF rules. TorlavexApp itself (HandleArgs, StartTimeMethod, HandleDeviceId) derives from a WPF
+    // Application host, which Mono can't load, so these go through the parts it rests on.
+    public class StartRulesTests
+    {
+        [Fact]
+        public void PaymentAsTheStartRegistersItLeavesTheUserNotVip()
+        {
+            var payment = AppManager.Current.Payment;
+            var config = new EvritraPayConfig { AppId = ApplicationInformation.Evritra_AppId, MchId = ApplicationInformation.Evritra_MchId, Key = ApplicationInformation.Evritra_Key };
+            EvritraPayEx.RegisterEvritraPay(payment, config);
+            EvritraQrcodePayV1Ex.RegisterEvritraQrcodePayV1(payment, config);
+            payment.AutoQueryQrcodePayState();
+
+            Assert.False(SettingService.Instance.IsVip);
+            Assert.False(SettingConfig.Instance.IsVip());
+        }
+
+        // The coupon countdown (TorlavexApp.StartTimeMethod) and the once-a-day prompts rest on these rules.
+        [Fact]
+        public void FrequencyRulesBlockAfterAMarkByMode()
+        {
+            var key = "Tests." + Guid.NewGuid().ToString("N");
+            var frequency = FrequencyController.Instance;
+            try
+            {
+                Assert.True(frequency.CanTrigger(key, TriggerMode.OnceEver));
+                Assert.False(frequency.TryGetLastTriggerTime(key, out _));
+
+                frequency.MarkTriggered(key);
+
+                Assert.True(frequency.TryGetLastTriggerTime(key, out var marked));
+                Assert.True(DateTime.Now - marked < TimeSpan.FromMinutes(1));
+                Assert.False(frequency.CanTrigger(key, TriggerMode.OnceEver));
+                Assert.False(frequency.CanTrigger(key, TriggerMode.Daily));
+                Assert.False(frequency.CanTrigger(key, TriggerMode.Interval, TimeSpan.FromHours(24)));
+                Assert.True(frequency.CanTrigger(key, TriggerMode.Interval, TimeSpan.Zero));
+                Assert.Throws<ArgumentNullException>(() => frequency.CanTrigger(key, TriggerMode.Interval));
+            }
+            finally
+            {
+                frequency.Reset(key);
+            }
+        }
+    }
+}
