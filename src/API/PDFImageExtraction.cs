@@ -47,7 +47,7 @@ namespace PDFConverter.API
                     // shown from this background task.
                     if (!File.Exists(sourcefilePath))
                     {
-                        CommonMessageBox.Show($"找不到{sourcefilePath}文件", ToolView.CommonMessageBoxIcon.Prompt, "确定", "", false);
+                        CommonMessageBox.Show($"找不到{sourcefilePath}文件", Views.ToolView.CommonMessageBoxIcon.Prompt, "确定", "", false);
                         GetProgressModel(true, false, "", $"找不到{sourcefilePath}文件");
                         return;
                     }
@@ -75,7 +75,7 @@ namespace PDFConverter.API
                                 {
                                     Directory.Delete(savePath, true);
 
-                                    CommonMessageBox.Show($"{sourcefilePath} 文件中未检测出图片", ToolView.CommonMessageBoxIcon.Prompt, "确定", "", false);
+                                    CommonMessageBox.Show($"{sourcefilePath} 文件中未检测出图片", Views.ToolView.CommonMessageBoxIcon.Prompt, "确定", "", false);
                                 }
                             }
                             catch (Exception)

@@ -1,9 +1,13 @@
 using PdfiumViewer;
+using System.IO;
+using System.Threading.Tasks;
+using System.Windows.Media.Imaging;
 
 namespace PDFConverter.Helper
 {
     /// <summary>
-    /// 图片处理: page images for the grabber queue (Tool/Utils/PDFImageGrabber).
+    /// 图片处理: page images of an open document, for the grabber queue (Tool/Utils/PDFImageGrabber) and
+    /// the page lists.
     /// </summary>
     public static partial class ImageHelp
     {
@@ -23,6 +27,35 @@ namespace PDFConverter.Helper
             }
             var dpi = isAutomaticSize ? 96f : 192f;
             return document.Render(pageIndex, dpi, dpi, PdfRenderFlags.Annotations | PdfRenderFlags.CorrectFromDpi);
+        }
+
+        /// <summary>
+        /// The page (from 0) as a frozen WPF image, rendered off the calling thread and turned by
+        /// rotation; null when the page can't be rendered.
+        /// </summary>
+        public static Task<BitmapImage> GetPDFImageForPageIndex(PdfDocument document, int pageIndex, bool isThumbnail = false, Rotation rotation = Rotation.Rotate0)
+        {
+            return Task.Run<BitmapImage>(() =>
+            {
+                if (document == null || pageIndex < 0 || pageIndex >= document.PageCount)
+                {
+                    return null;
+                }
+                using (var image = GetImageFromPDFDocument(document, pageIndex, isThumbnail, true))
+                using (var stream = new MemoryStream())
+                {
+                    image.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
+                    stream.Position = 0;
+                    var bitmap = new BitmapImage();
+                    bitmap.BeginInit();
+                    bitmap.CacheOption = BitmapCacheOption.OnLoad;
+                    bitmap.Rotation = rotation;
+                    bitmap.StreamSource = stream;
+                    bitmap.EndInit();
+                    bitmap.Freeze();
+                    return bitmap;
+                }
+            });
         }
     }
 }

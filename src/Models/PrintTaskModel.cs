@@ -1,5 +1,6 @@
 using PDFConverter.API;
 using PDFConverter.Enums;
+using PDFConverter.Helper;
 using PDFConverter.Helper.PDFHelp;
 using PDFConverter.ViewModel;
 using System;

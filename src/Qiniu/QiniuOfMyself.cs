@@ -45,7 +45,7 @@ namespace PDFConverter.Qiniu
             FileInfo fileInfo = new FileInfo(FileName);
             string Key = GetKey() + fileInfo.Extension;
             string token = GetToken();
-            NetPowAnalyTool.ConvertFileReport(Key, Path.GetFileName(FileName), convertType);
+            BelviLixAnalyTool.ConvertFileReport(Key, Path.GetFileName(FileName), convertType);
 
             // Files under 100,000,000 bytes use the form upload. Larger ones use the resumable
             // path, which gets no upload hint and so always targets East China with no region
@@ -68,7 +68,7 @@ namespace PDFConverter.Qiniu
             FileInfo fileInfo = new FileInfo(FileName);
             string Key = GetFileUuid(FileName) + fileInfo.Extension;
             string token = GetToken();
-            NetPowAnalyTool.ConvertFileReport(Key, Path.GetFileName(FileName), convertType);
+            BelviLixAnalyTool.ConvertFileReport(Key, Path.GetFileName(FileName), convertType);
 
             if (fileInfo.Length < 100000000L)
             {
@@ -139,7 +139,7 @@ namespace PDFConverter.Qiniu
             // 上传日志到后台
             string qiniuKey = JsonConvert.DeserializeObject<BaiduAPIHelepr.UploadMsgModel>(UploadResult).key;
             string Error_File_Path = GetAecsssUrl(qiniuKey);
-            NetPowAnalyTool.ConvertErrorFileUploadRepor(convertType, Key, Error_File_Path, failedReason);
+            BelviLixAnalyTool.ConvertErrorFileUploadRepor(convertType, Key, Error_File_Path, failedReason);
 
             return UploadResult;
         }

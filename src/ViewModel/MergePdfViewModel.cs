@@ -97,7 +97,7 @@ namespace PDFConverter.ViewModel
             // First() throws when the list is empty; it is only reached after a merge that
             // succeeded, so at least two files were present.
             var taskModel = CurrentList.First();
-            NetPowAnalyTool.SendEveryTasks("PDF_Merge", "", "Merge", "Finish", null, taskModel);
+            BelviLixAnalyTool.SendEveryTasks("PDF_Merge", "", "Merge", "Finish", null, taskModel);
             SuccessInfoWindow successInfo = new SuccessInfoWindow();
             successInfo.StartCloseTimer("合并成功");
             successInfo.Owner = Application.Current.MainWindow;
@@ -142,7 +142,7 @@ namespace PDFConverter.ViewModel
             { Owner = Application.Current.MainWindow, }.ShowDialog();
             // CurrentList.First() throws if the list is empty, for example when Start is pressed
             // with no files added.
-            NetPowAnalyTool.SendEveryTasks(name, ConfirmEventLocation(), actionType, "Failed", null, CurrentList.First(), "文件小于2个");
+            BelviLixAnalyTool.SendEveryTasks(name, ConfirmEventLocation(), actionType, "Failed", null, CurrentList.First(), "文件小于2个");
           
         }
 
@@ -167,13 +167,13 @@ namespace PDFConverter.ViewModel
                     { Owner = Application.Current.MainWindow, }.ShowDialog();
                     logger.Debug("文件数量小于2不执行");
                    
-                    NetPowAnalyTool.SendEveryTasks(eventName, eventLocation, eventActionType, "Failed", null, CurrentList.First(), "文件小于2个");
+                    BelviLixAnalyTool.SendEveryTasks(eventName, eventLocation, eventActionType, "Failed", null, CurrentList.First(), "文件小于2个");
 
                 }
                 else
                 {
                     logger.Debug("文件数量正常");
-                    PDFConverter.LimitToast.NetPowAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "3");
+                    PDFConverter.LimitToast.BelviLixAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "3");
                     //保存到的文件夹路径 默认保存到第一个文件夹路径
                     string saveDirPath = Path.GetDirectoryName(list[0].SourcePath);
                     logger.Debug("文件保存位置：" + saveDirPath);
@@ -202,7 +202,7 @@ namespace PDFConverter.ViewModel
                     else
                     {
                         MessageBox.Show("合并失败");
-                        NetPowAnalysisManager.TrackCustomEventReport(eventName, eventLocation, eventActionType, "Failed", result.Item2);
+                        BelviLixAnalysisManager.TrackCustomEventReport(eventName, eventLocation, eventActionType, "Failed", result.Item2);
                     }
                 }
             }
@@ -221,7 +221,7 @@ namespace PDFConverter.ViewModel
             string bossEventLocation = ConfirmEventLocation();
             string bossActionType = "Add_File_DragDrop";
        
-            NetPowAnalysisManager.TrackCustomEventReport(bossEventName, bossEventLocation, bossActionType);
+            BelviLixAnalysisManager.TrackCustomEventReport(bossEventName, bossEventLocation, bossActionType);
            
             string eventName = "PDF_Merge";
             string eventActionType = "Add_File_DragDrop";
@@ -231,8 +231,8 @@ namespace PDFConverter.ViewModel
             var addFiles = dropFilePaths.Where(x => x != null && File.Exists(x) && Path.GetExtension(x).ToLower() == ".pdf").ToArray();  //监测是否存在pdf文件
             if (addFiles.Count() > 0)
             {
-                NetPowAnalysisManager.TrackCustomEventReport($"{eventName}", "", $"{eventActionType}", "Finish");
-                LimitToast.NetPowAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "1");
+                BelviLixAnalysisManager.TrackCustomEventReport($"{eventName}", "", $"{eventActionType}", "Finish");
+                LimitToast.BelviLixAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "1");
             }
             // Each file is handed to GenerateNewTask, which ends in AddGeneratedTask, where
             // duplicates are skipped.
@@ -303,8 +303,8 @@ namespace PDFConverter.ViewModel
         {
             string eventName = "PDF_Merge";
             string eventActionType = "Add_File_Select";
-            NetPowAnalysisManager.TrackCustomEventReport($"{eventName}", "", $"{eventActionType}", "Begin");
-            PDFConverter.LimitToast.NetPowAnalyTool.SendNewReportStepName(ShowConvertType, "1");
+            BelviLixAnalysisManager.TrackCustomEventReport($"{eventName}", "", $"{eventActionType}", "Begin");
+            PDFConverter.LimitToast.BelviLixAnalyTool.SendNewReportStepName(ShowConvertType, "1");
             OpenFileDialog dialog = new OpenFileDialog
             {
                 Multiselect = true,
@@ -316,7 +316,7 @@ namespace PDFConverter.ViewModel
             // below.
             if (result != null && result==true)
             {
-                NetPowAnalysisManager.TrackCustomEventReport($"{eventName}", "", $"{eventActionType}", "Finish");
+                BelviLixAnalysisManager.TrackCustomEventReport($"{eventName}", "", $"{eventActionType}", "Finish");
             }
             if (result == true)
             {
@@ -328,7 +328,7 @@ namespace PDFConverter.ViewModel
             }
             else
             {
-                NetPowAnalysisManager.TrackCustomEventReport($"{eventName}", "", $"{eventActionType}", "Cancel");
+                BelviLixAnalysisManager.TrackCustomEventReport($"{eventName}", "", $"{eventActionType}", "Cancel");
             }
         }
 
@@ -348,12 +348,12 @@ namespace PDFConverter.ViewModel
 
         protected override void AllConvertTaskCompleted(float successRate)
         {
-            NetPowAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "3");
+            BelviLixAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "3");
             var location = ConfirmEventLocation();
             string eventName = "PDF_Merge";
             Dictionary<string, string> dictionary = new Dictionary<string, string>();
             dictionary.Add("成功率", successRate.ToString());
-            NetPowAnalyTool.SendTransRateReporty("Conversion_Success_Rate", location, eventName, dictionary);
+            BelviLixAnalyTool.SendTransRateReporty("Conversion_Success_Rate", location, eventName, dictionary);
          
 
             // Free users get the limit prompt after a batch; the task it returns is not awaited.
@@ -392,7 +392,7 @@ namespace PDFConverter.ViewModel
             string bossEventName = "PDF_Merge";
             var name = ConfirmEventLocation();
             string actonType = "Merge";
-            NetPowAnalysisManager.TrackCustomEventReport(bossEventName,name, actonType, "Failed", convertTaskModel.ExecuteFailedReason);
+            BelviLixAnalysisManager.TrackCustomEventReport(bossEventName,name, actonType, "Failed", convertTaskModel.ExecuteFailedReason);
 
         }
 
@@ -402,7 +402,7 @@ namespace PDFConverter.ViewModel
             string eventName = "PDF_Merge";
             var name = ConfirmEventLocation();
             string actonType = "Merge";
-            NetPowAnalysisManager.TrackCustomEventReport(eventName,name, actonType, "Finish");
+            BelviLixAnalysisManager.TrackCustomEventReport(eventName,name, actonType, "Finish");
             // Only for free users, and only when TempFilePath is set and differs from SourcePath;
             // a failed delete is swallowed.
             if (!SettingService.Instance.IsVip && convertTaskModel.TempFilePath != null && !convertTaskModel.SourcePath.Equals(convertTaskModel.TempFilePath))
@@ -439,8 +439,8 @@ namespace PDFConverter.ViewModel
                    .ToList();
             if (files.Count() > 0)
             {
-                NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "Finish");
-                LimitToast.NetPowAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "1");
+                BelviLixAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "Finish");
+                LimitToast.BelviLixAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "1");
             }
             foreach (var filpath in files)
             {
@@ -458,14 +458,14 @@ namespace PDFConverter.ViewModel
         {
             string eventName = "PDF_Merge";
             string eventActionType = "Add_File_Right_Click_Menu";
-            NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "Finish");
-            PDFConverter.LimitToast.NetPowAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "1");
+            BelviLixAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "Finish");
+            PDFConverter.LimitToast.BelviLixAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "1");
             // Right-click menu files are used once, then cleared so that a later call does not add
             // them again.
             if (App.AssociateFiles.Length > 0)
             {
                 //埋点
-                NetPowAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "Finish");
+                BelviLixAnalysisManager.TrackCustomEventReport(eventName, "", eventActionType, "Finish");
                 foreach (string path in App.AssociateFiles)
                 {
                     var fileInfo = new FileInfo(path);
@@ -480,20 +480,20 @@ namespace PDFConverter.ViewModel
             string name = "PDF_Merge";
             string location = ConfirmEventLocation();
             string actiomType = "Merge";
-            PDFConverter.LimitToast.NetPowAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "2");
+            PDFConverter.LimitToast.BelviLixAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "2");
             logger.Debug("开始转换");
             // In merge mode the whole selection goes through MergePdf instead of the base per-task
             // queue.
             if (IsMultipleIntoOne)
             {
                 logger.Debug("开始多文件转换");
-                NetPowAnalyTool.SendEveryTasks(name, location, actiomType, "Begin", null, CurrentList.First());
+                BelviLixAnalyTool.SendEveryTasks(name, location, actiomType, "Begin", null, CurrentList.First());
                 MergePdf(null, true);
             }
             else
             {
                 logger.Debug("单个文件转换");
-                NetPowAnalyTool.SendEveryTasks(name, location, actiomType, "Begin", CurrentList);
+                BelviLixAnalyTool.SendEveryTasks(name, location, actiomType, "Begin", CurrentList);
                 base.StartAllConvert();
             }
 
@@ -504,7 +504,7 @@ namespace PDFConverter.ViewModel
             string name = "PDF_Merge";
             string location = ConfirmEventLocation();
             string actionType = "Merge";
-            NetPowAnalyTool.SendEveryTasks(name, location, actionType, "Begin", null, taskModel);
+            BelviLixAnalyTool.SendEveryTasks(name, location, actionType, "Begin", null, taskModel);
             if (IsMultipleIntoOne)
             {
                 // In merge mode the clicked item has to be ticked; MergePdf still merges every
@@ -515,12 +515,12 @@ namespace PDFConverter.ViewModel
                     { Owner = Application.Current.MainWindow, }.ShowDialog();
                     return;
                 }
-                PDFConverter.LimitToast.NetPowAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "2");
+                PDFConverter.LimitToast.BelviLixAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "2");
                 MergePdf(taskModel, false);
             }
             else
             {
-                PDFConverter.LimitToast.NetPowAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "2");
+                PDFConverter.LimitToast.BelviLixAnalyTool.SendNewReportStepName(ConvertType.PDFMerge, "2");
                 base.StartConvert(taskModel);
             }
         }
@@ -530,7 +530,7 @@ namespace PDFConverter.ViewModel
             string name = "PDF_Merge";
             string location = ConfirmEventLocation();
             string actionType = "Merge";
-            NetPowAnalyTool.SendEveryTasks(name, location, actionType, "Begin", null, taskModel);
+            BelviLixAnalyTool.SendEveryTasks(name, location, actionType, "Begin", null, taskModel);
             base.Retry(taskModel);
         }
     }

@@ -106,7 +106,7 @@ namespace PDFConverter.ViewModel
                             xpsDoc.Close();
 
                         });
-                        NetPowAnalysisManager.TrackCustomEventReport("Preview_Office_File", "转换成XPS文件", "", "Succ");
+                        BelviLixAnalysisManager.TrackCustomEventReport("Preview_Office_File", "转换成XPS文件", "", "Succ");
                     }
                     else
                     {
@@ -117,7 +117,7 @@ namespace PDFConverter.ViewModel
                         {
                             _officePreviewWindow.Close();
                         });
-                        NetPowAnalysisManager.TrackCustomEventReport("Preview_Office_File", "转换成XPS文件", "", "Error");
+                        BelviLixAnalysisManager.TrackCustomEventReport("Preview_Office_File", "转换成XPS文件", "", "Error");
                     }
                 });
             }

@@ -372,7 +372,7 @@ namespace PDFConverter.ViewModel
 
             if (tmpPdfDoc != null && tmpPdfDoc.PageCount > 0)
             {
-                tmpPdfDoc.SecuritySettings.DocumentSecurityLevel = PdfSharp.Pdf.Security.PdfDocumentSecurityLevel.None;
+                tmpPdfDoc.SecurityHandler.SetEncryptionToNoneAndResetPasswords();
                 string errorMessage = "";
                 if (tmpPdfDoc.CanSave(ref errorMessage))
                 {

@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
+using PDFConverter.Helper;
 using PDFConverter.Helper.PDFHelp;
 using PDFConverter.Models;
 using System;

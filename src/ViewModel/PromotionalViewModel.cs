@@ -127,8 +127,8 @@ namespace PDFConverter.ViewModel
             // Reporting failures are swallowed so the dialog still closes.
             try
             {
-                NetPowAnalyTool.SendDownloaderMsg(Enums.BDConvertType.VIPVisit, false, "");
-                NetPowAnalyTool.SendVipRelatedReporty("VIP_Purchase", "Enter_VIP", reportStrPromtvip);
+                BelviLixAnalyTool.SendDownloaderMsg(Enums.BDConvertType.VIPVisit, false, "");
+                BelviLixAnalyTool.SendVipRelatedReporty("VIP_Purchase", "Enter_VIP", reportStrPromtvip);
             }
             catch (Exception e1)
             {

@@ -482,7 +482,7 @@ namespace PDFConverter.ViewModels
                     // before it have already been added and stay in the list.
                     if (ShowConvertType == ConvertType.OFD2PDF&&!OFDHelp.IsOFD(fileInfo))
                     {
-                        CommonMessageBox.Show($"文件\"{item}\"不是一个有效的OFD文件", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                        CommonMessageBox.Show($"文件\"{item}\"不是一个有效的OFD文件", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
                         return;
                     }
 
@@ -546,7 +546,7 @@ namespace PDFConverter.ViewModels
                 }
                 if (ShowConvertType == ConvertType.OFD2PDF && !OFDHelp.IsOFD(fileInfo))
                 {
-                    CommonMessageBox.Show($"文件\"{file}\"不是一个有效的OFD文件", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                    CommonMessageBox.Show($"文件\"{file}\"不是一个有效的OFD文件", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
                     return;
                 }
 
@@ -599,7 +599,7 @@ namespace PDFConverter.ViewModels
                     var fileInfo = new FileInfo(item);
                     if (ShowConvertType == ConvertType.OFD2PDF && !OFDHelp.IsOFD(fileInfo))
                     {
-                        CommonMessageBox.Show($"文件\"{item}\"不是一个有效的OFD文件", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                        CommonMessageBox.Show($"文件\"{item}\"不是一个有效的OFD文件", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
                         return;
                     }
                     GenerateNewTask(fileInfo);
@@ -1302,12 +1302,12 @@ namespace PDFConverter.ViewModels
                     }
                     else
                     {
-                        CommonMessageBox.Show("转换失败", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                        CommonMessageBox.Show("转换失败", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
                     }
                 }
                 else
                 {
-                    CommonMessageBox.Show("至少需要一项可用任务才能转换", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                    CommonMessageBox.Show("至少需要一项可用任务才能转换", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
                 }
 
             }
@@ -1404,7 +1404,7 @@ namespace PDFConverter.ViewModels
                 }
                 else
                 {
-                    CommonMessageBox.Show("图片转换失败", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                    CommonMessageBox.Show("图片转换失败", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
                     BelviLixAnalyTool.SendEveryTasks("Convert_To_PDF", ConfirmEventLocation(), "Convert", "Failed", CurrentList, null, conversionResults.Item2, true);
                     return false;
                 }
@@ -1440,7 +1440,7 @@ namespace PDFConverter.ViewModels
                 
                 if (ShowConvertType == ConvertType.OFD2PDF && !OFDHelp.IsOFD(fileInfo))
                 {
-                    CommonMessageBox.Show($"文件\"{file}\"不是一个有效的OFD文件", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                    CommonMessageBox.Show($"文件\"{file}\"不是一个有效的OFD文件", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
                     return;
                 }
 

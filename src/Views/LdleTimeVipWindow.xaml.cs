@@ -68,7 +68,7 @@ namespace PDFConverter.Views
         {
             // The main window is shown first, before the report and the goods window open.
             mainWindowInstance.ShowWindow();
-            LimitToast.NetPowAnalyTool.SendVipRelatedReporty("VIP_Purchase", "空闲窗口-进入VIP", "直接购买");            
+            LimitToast.BelviLixAnalyTool.SendVipRelatedReporty("VIP_Purchase", "空闲窗口-进入VIP", "直接购买");            
             AppManager.Current.Payment.OpenGoodsWindow();
             // Closes the popup after the purchase flow starts, so it is not left on top of the
             // goods window.

@@ -118,7 +118,7 @@ namespace PDFConverter.Models.Progress
             }
             if (!File.Exists(filePath))
             {
-                CommonMessageBox.Show("文件不存在", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                CommonMessageBox.Show("文件不存在", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
                 return;
             }
             SourcePath = filePath;
@@ -251,7 +251,7 @@ namespace PDFConverter.Models.Progress
                 DispatcherHelper.CheckBeginInvokeOnUI(() =>
                 {
                     CloseProgressWindow();
-                    CommonMessageBox.Show("文件打开失败", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                    CommonMessageBox.Show("文件打开失败", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
                 });
             }
         }
@@ -469,7 +469,7 @@ namespace PDFConverter.Models.Progress
                 var location = ConfirmEventLocation();
                 var doubleChoose = "Double_Click_to_Open";
                 BelviLixAnalysisManager.TrackCustomEventReport(strEvent, location, doubleChoose, "Failed", "");
-                CommonMessageBox.Show("文件打开失败", ToolView.CommonMessageBoxIcon.Prompt, "", "");
+                CommonMessageBox.Show("文件打开失败", Views.ToolView.CommonMessageBoxIcon.Prompt, "", "");
             });
         }
     }

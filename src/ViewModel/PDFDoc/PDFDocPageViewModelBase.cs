@@ -132,7 +132,7 @@ namespace PDFConverter.ViewModel.PDFDoc
 
             if (!IsPreview())
             {
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
             }
             
         }
@@ -166,7 +166,7 @@ namespace PDFConverter.ViewModel.PDFDoc
 
             if (!IsPreview())
             {
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
             }
 
 
@@ -200,7 +200,7 @@ namespace PDFConverter.ViewModel.PDFDoc
 
             if (!IsPreview())
             {
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
             }
 
             // Only the first dropped path with an allowed extension is opened; the rest are
@@ -211,7 +211,7 @@ namespace PDFConverter.ViewModel.PDFDoc
             {
                 if (!IsPreview())
                 {
-                    NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                    BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
 
                 }
 
@@ -235,7 +235,7 @@ namespace PDFConverter.ViewModel.PDFDoc
             {
                 // This reports Cancel before the dialog is shown, so a confirmed selection is also
                 // reported as Cancel.
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
             }
 
             if (m.ShowDialog() is true)
@@ -254,7 +254,7 @@ namespace PDFConverter.ViewModel.PDFDoc
             {
                 if (!IsPreview())
                 {
-                    NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                    BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
                 }
             }
         }
@@ -282,7 +282,7 @@ namespace PDFConverter.ViewModel.PDFDoc
 
             if (!IsPreview())
             {
-                NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
+                BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Begin", "");
             }
 
             var filePath = filePaths.Where(t => t != null).
@@ -291,7 +291,7 @@ namespace PDFConverter.ViewModel.PDFDoc
             {
                 if (!IsPreview())
                 {
-                    NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
+                    BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Cancel", "");
                 }
 
                 return;
@@ -376,12 +376,12 @@ namespace PDFConverter.ViewModel.PDFDoc
 
                 CV.Instance.IsPdfOpenError = false;
 
-                NetPowAnalysisManager.ReportException(ex);
+                BelviLixAnalysisManager.ReportException(ex);
 
                 CommonMessageBox.Show("打开文件失败", CommonMessageBoxIcon.Prompt, "", "", false);
                 if (!IsPreview())
                 {
-                    NetPowAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Failed", "");
+                    BelviLixAnalysisManager.TrackCustomEventReport("PDF_Edit_Operation", "PDF_Edit", "Operation", "Failed", "");
                 }
             }
         }
