@@ -19,7 +19,6 @@ using PDFConverter.LimitToast;
 using PDFConverter.ViewModels;
 using CommunityToolkit.Mvvm.Input;
 using NLog;
-using PDFConverter.Interfaces.CommonEdit;
 using System.Runtime.Remoting.Activation;
 
 namespace PDFConverter.ViewModel
