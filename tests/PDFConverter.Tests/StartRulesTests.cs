@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using PDFConverter.Helper;
+using PDFConverter.LimitToast;
 using Torlavex.AppBase;
 using Torlavex.AppBase.Pay;
 using Xunit;
@@ -48,6 +50,32 @@ namespace PDFConverter.Tests
             {
                 frequency.Reset(key);
             }
+        }
+
+        // A free user's whole-document output is cut to the free page limit; a shorter one stays whole.
+        [Fact]
+        public void FreeOutputIsCutToThePageLimit()
+        {
+            var path = TestPdf.Write(Path.Combine(Path.GetTempPath(), "limit-" + Guid.NewGuid().ToString("N") + ".pdf"));
+            try
+            {
+                LimitToastHelp.PDFSplitAndMerge(path, 2, false, false);
+                Assert.Equal(2, PageCount(path));
+
+                LimitToastHelp.PDFSplitAndMerge(path, 1, false, false);
+                Assert.Equal(1, PageCount(path));
+                Assert.False(File.Exists(path + ".limit.tmp"));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        private static int PageCount(string path)
+        {
+            var reader = new iTextSharp.text.pdf.PdfReader(path);
+            try { return reader.NumberOfPages; } finally { reader.Close(); }
         }
     }
 }
