@@ -97,7 +97,7 @@ namespace PDFConverter.Helper
                 if (string.IsNullOrWhiteSpace(ThumbBase64))
                     return null;
 
-                byte[] imageByte = Convert.FromBase64String(ThumbBase64);
+                byte[] imageByte = System.Convert.FromBase64String(ThumbBase64);
 
                 BitmapImage img = new BitmapImage();
                 img.BeginInit();

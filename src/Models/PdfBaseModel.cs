@@ -156,7 +156,7 @@ namespace PDFConverter.Models
                         {
                             FilePath = s,
                             FileName = Path.GetFileNameWithoutExtension(s),
-                            FileSize = Helper.Helper.BytesToReadableValue(new FileInfo(s).Length),
+                            FileSize = Helper.Helper.FileSize2String(new FileInfo(s).Length),
                             TotalPages = Pdf.Wpf.PdfHelper.GetNumberOfPDFPages(s)
                         });
                     }

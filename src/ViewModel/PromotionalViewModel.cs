@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using HandyControl.Tools.Extension;
 using Torlavex.AppBase;
+using PDFConverter.Helper;
 using PDFConverter.LimitToast;
 using PDFConverter.Utils;
 using System;
