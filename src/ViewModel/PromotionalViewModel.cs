@@ -2,6 +2,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using HandyControl.Tools.Extension;
 using Torlavex.AppBase;
+using PDFConverter.Helper;
 using PDFConverter.LimitToast;
 using PDFConverter.Utils;
 using System;
@@ -127,8 +128,8 @@ namespace PDFConverter.ViewModel
             // Reporting failures are swallowed so the dialog still closes.
             try
             {
-                NetPowAnalyTool.SendDownloaderMsg(Enums.BDConvertType.VIPVisit, false, "");
-                NetPowAnalyTool.SendVipRelatedReporty("VIP_Purchase", "Enter_VIP", reportStrPromtvip);
+                BelviLixAnalyTool.SendDownloaderMsg(Enums.BDConvertType.VIPVisit, false, "");
+                BelviLixAnalyTool.SendVipRelatedReporty("VIP_Purchase", "Enter_VIP", reportStrPromtvip);
             }
             catch (Exception e1)
             {

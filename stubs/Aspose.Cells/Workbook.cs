@@ -58,3 +58,11 @@ namespace Aspose.Cells
         }
     }
 }
+
+namespace Aspose.Cells.Rendering
+{
+    // Imported by src/Convert/ExcelToPDFConver.cs, which calls nothing from it.
+    internal static class NamespaceMarker
+    {
+    }
+}

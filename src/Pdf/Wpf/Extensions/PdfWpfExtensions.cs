@@ -11,6 +11,10 @@ namespace PDFConverter.Pdf.Wpf.Extensions
         private const int TextObject = 1;
         private const int ImageObject = 3;
 
+        /// <summary>The rectangle in whole device pixels.</summary>
+        public static System.Drawing.Rectangle ToRectangle(this System.Drawing.RectangleF rectangle) =>
+            System.Drawing.Rectangle.Round(rectangle);
+
         /// <summary>A page of images and no text, such as a scanned page.</summary>
         public static bool IsImagePage(this PdfPage page)
         {
