@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using PDFConverter.Helper.TimeHelper;
 using PDFConverter.Services;
+using PDFConverter.ViewModel;
+using PDFConverter.ViewModels;
 using Xunit;
 
 namespace PDFConverter.Tests
@@ -39,6 +41,22 @@ namespace PDFConverter.Tests
         public async System.Threading.Tasks.Task FeedbackIsNotReportedSentWhenTheServiceFails()
         {
             Assert.False(await HttpCline.UserFeedBackPostMsg("#a#b#c", "user@example.com"));
+        }
+
+        [Fact]
+        public void RetentionTipShowsTheTimeLeftAsDigits()
+        {
+            var tip = new VIPRetentionTipViewModel { LiveTime = new TimeSpan(0, 1, 2, 3, 4) };
+            Assert.Equal(new[] { "01", "02", "03", "004" }, new[] { tip.FirstNum, tip.SecondNum, tip.ThirdNum, tip.FourthNum });
+        }
+
+        // The feedback dialog sends only with an address of this form (its empty-field checks show WPF prompts).
+        [Fact]
+        public void FeedbackTakesOnlyAWellFormedAddress()
+        {
+            Assert.True(SafityQuestViewModel.IsEmail("user_1@example.com"));
+            Assert.False(SafityQuestViewModel.IsEmail("user@example"));
+            Assert.False(SafityQuestViewModel.IsEmail(""));
         }
     }
 }
