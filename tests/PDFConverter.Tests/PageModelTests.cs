@@ -54,6 +54,33 @@ namespace PDFConverter.Tests
             }
         }
 
+        // The task watches its source: once it is gone the list shows the task as failed to load, unless it has finished.
+        [Fact]
+        public void DeletedSourceFailsAnUnfinishedTaskOnly()
+        {
+            var pending = TestPdf.TempPath(".docx");
+            var done = TestPdf.TempPath(".docx");
+            File.WriteAllText(pending, "x");
+            File.WriteAllText(done, "x");
+            var task = new ToPDFConvertTaskModel(pending);
+            var finished = new ToPDFConvertTaskModel(done) { ExecuteState = ExecuteState.Succeed };
+            try
+            {
+                File.Delete(pending);
+                File.Delete(done);
+                for (int i = 0; i < 100 && task.LoadState != LoadState.Failed; i++)
+                    System.Threading.Thread.Sleep(50);
+                Assert.Equal(LoadState.Failed, task.LoadState);
+                Assert.False(string.IsNullOrEmpty(task.ExecuteFailedReason));
+                Assert.Equal(LoadState.Loaded, finished.LoadState);
+            }
+            finally
+            {
+                task.Dispose();
+                finished.Dispose();
+            }
+        }
+
         [Fact]
         public void ConversionTypeOpensItsPageAndRadioButtonsSelectByIndex()
         {
