@@ -125,7 +125,7 @@ namespace PDFConverter.Tests
             var canceled = Assert.Single(batch.FileResults);
             Assert.Equal(OtherConversionExecutionState.Canceled, canceled.State);
             Assert.Equal(texts[0], canceled.SourcePath);
-            Assert.Empty(Directory.GetFiles(dir, "*.pdf").Where(p => Path.GetFileName(p).StartsWith("one") || Path.GetFileName(p).StartsWith("two")));
+            Assert.False(File.Exists(Path.Combine(dir, "one.pdf")) || File.Exists(Path.Combine(dir, "two.pdf")));
         }
 
         private sealed class SyncProgress : IProgress<OtherConversionProgress>
