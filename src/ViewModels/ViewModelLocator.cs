@@ -48,7 +48,7 @@ namespace PDFConverter.ViewModels
                 _simpleIoc.RegisterSingle<PdfDecryptViewModel>();
                 _simpleIoc.RegisterSingle<PdfActionsViewModel>();
                 _simpleIoc.Register<PdfDocPageEditViewModel>();
-                _simpleIoc.Register<PDFDocPageViewModelBase>();
+                _simpleIoc.RegisterSingle<PDFDocPageViewModelBase>();
                 _simpleIoc.Register<ViewModel.ControlViewModels.SaveDialogControlViewModel>();
                 _simpleIoc.Register<ViewModel.ControlViewModels.PrintDialogControlViewModel>();
                 _simpleIoc.Register<PasswordInputViewModel>();

@@ -72,6 +72,23 @@ namespace PDFConverter.Tests
             }
         }
 
+        // Strings the start reads from App.xaml's ResxResourceDictionary: the title (FindResource throws on a missing
+        // key), the tray menu, the editor's open tile, the other page's titles and its file dialogs' filters.
+        [Fact]
+        public void StringsTheStartReadsExist()
+        {
+            var strings = new System.Resources.ResourceManager("PDFConverter.Localization.Strings", typeof(ResourceHelper).Assembly);
+            foreach (var key in new[] { "WindowsTitle_Evritra", "TrayShowWindow", "TrayHideWindow", "ConfirmExit", "Menu_Open",
+                "OtherPdfToImagePdf", "OtherPdfToVectorPdf", "OtherOfdToImage" })
+            {
+                Assert.False(string.IsNullOrEmpty(strings.GetString(key)), key);
+            }
+            foreach (var key in new[] { "PdfFileFilter", "TxtFileFilter", "OfdFileFilter" })
+            {
+                Assert.Equal(2, (strings.GetString(key) ?? key).Split('|').Length);
+            }
+        }
+
         private static int PageCount(string path)
         {
             var reader = new iTextSharp.text.pdf.PdfReader(path);
