@@ -250,16 +250,18 @@ namespace PDFConverter.EditorEditTools
             }
         }
 
-        /// <summary>Writes the lines of <paramref name="text"/> from <paramref name="topLeft"/> down in the current settings.</summary>
+        /// <summary>
+        /// Writes the lines of <paramref name="text"/> from <paramref name="topLeft"/> down in the current settings (the
+        /// char spacing is kept but not written: PDFium 158 exports no FPDFTextObj_SetCharSpacing).
+        /// </summary>
         private void WriteText(int pageIndex, FS_POINTF topLeft, string text)
         {
             var page = PdfEditor.Document.Pages[pageIndex];
             float size = _settings.FontSize ?? PdfTextAreaV4.DefaultFontSize;
-            string font = "Helvetica" + (_settings.IsBold == true ? (_settings.IsItalic == true ? "-BoldOblique" : "-Bold") : _settings.IsItalic == true ? "-Oblique" : string.Empty);
             float y = topLeft.y - size;
             foreach (var line in text.Replace("\r\n", "\n").Split('\n'))
             {
-                page.AddText(line, topLeft.x, y, size, _settings.FillColor, font);
+                page.AddText(line, topLeft.x, y, size, _settings.FillColor, _settings.FontName, _settings.IsBold == true, _settings.IsItalic == true);
                 y -= size * (_lineSpacing ?? 1.2f);
             }
             PdfEditor.InvalidatePage(pageIndex);

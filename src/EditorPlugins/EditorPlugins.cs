@@ -93,8 +93,8 @@ namespace PDFConverter.EditorPlugins
     }
 
     /// <summary>
-    /// Replaces found text in the page content: the text object that holds the match gets its text with the match
-    /// replaced (a match must lie within one text object, as PDFium's page objects hold it).
+    /// Replaces found text in the page content: the text object that holds the match's first character gets the
+    /// replacement in its place, other text objects the match runs into lose their part of it (<see cref="PdfPage.ReplaceText"/>).
     /// </summary>
     public class ReplaceTextPlugin : PdfEditorPlugin
     {

@@ -79,7 +79,7 @@ namespace PDFConverter.Tests
                 highlight.Do(doc);
                 Assert.True(page.ReplaceText(find.CharIndex, find.CharsCount, "edited"));
             }
-            // Characters that lie in no single text object are refused.
+            // A range past the page's text is refused.
             Assert.False(page.ReplaceText(0, 500, "x"));
             page.AddText("Added line", 72, 600, 12, new FS_COLOR(0, 0, 0));
 
@@ -88,6 +88,52 @@ namespace PDFConverter.Tests
             string text = saved.Pages[0].Text.GetText();
             Assert.Contains("Hello edited engine", text);
             Assert.Contains("Added line", text);
+        }
+
+        [Fact]
+        public void NewTextIsWrittenInTheChosenInstalledFont()
+        {
+            // The lookup reads the machine's fonts (DejaVu, and the CJK font that .ci/run installs).
+            string folder = InstalledFonts.Folder;
+            InstalledFonts.Folder = "/usr/share/fonts";
+            string path = TestPdf.TempPath(".pdf");
+            try
+            {
+                using var doc = PdfDocument.Load(TestPdf.Write(TestPdf.TempPath(".pdf")));
+                var black = new FS_COLOR(0, 0, 0);
+                doc.Pages[1].AddText("Bold DejaVu", 20, 300, 12, black, "DejaVu Sans", bold: true);
+                doc.Pages[1].AddText("中文", 20, 250, 12, black, "WenQuanYi Zen Hei");
+                doc.Pages[1].AddText("Standard", 20, 200, 12, black, "No Such Family");
+                doc.Save(path, SaveFlags.NoIncremental);
+            }
+            finally
+            {
+                InstalledFonts.Folder = folder;
+            }
+            using var pig = UglyToad.PdfPig.PdfDocument.Open(path);
+            var words = pig.GetPage(2).GetWords().ToDictionary(w => w.Text, w => w.Letters[0].FontName);
+            Assert.Contains("DejaVuSans-Bold", words["Bold"]);
+            Assert.Contains("WenQuanYi", words["中文"]);
+            Assert.Equal("Helvetica", words["Standard"]);
+        }
+
+        [Fact]
+        public void ReplacementSpansTwoTextObjects()
+        {
+            using var doc = PdfDocument.Load(TestPdf.Write(TestPdf.TempPath(".pdf")));
+            var page = doc.Pages[1];
+            page.AddText("Hello ", 20, 300, 12, new FS_COLOR(0, 0, 0));
+            page.AddText("World", 51, 300, 12, new FS_COLOR(0, 0, 0));
+            using (var find = page.Text.Find("lo Wo", FindFlags.None, 0))
+            {
+                Assert.True(find.FindNext());
+                Assert.True(page.ReplaceText(find.CharIndex, find.CharsCount, "LO-WO"));
+            }
+            string path = TestPdf.TempPath(".pdf");
+            doc.Save(path, SaveFlags.NoIncremental);
+            using var pig = UglyToad.PdfPig.PdfDocument.Open(path);
+            // The first object holds the replacement, the second kept what was not selected (letters in content order).
+            Assert.Equal("HelLO-WOrld", pig.GetPage(2).Text);
         }
 
         [Fact]

@@ -14,11 +14,13 @@ namespace PDFConverter.Pdf.Net;
 /// </summary>
 public class PdfDocument : IDisposable
 {
+    private const int FontTrueType = 2;
     private IntPtr _data;
     private Stream _stream;
     private ReadOnlyList<PdfBookmark> _bookmarks;
     private string _creator;
     private string _producer;
+    private readonly Dictionary<string, IntPtr> _fonts = new Dictionary<string, IntPtr>();
 
     private PdfDocument(IntPtr handle, IntPtr data, Stream stream, PdfForms forms)
     {
@@ -221,6 +223,21 @@ public class PdfDocument : IDisposable
         }
     }
 
+    /// <summary>
+    /// The TrueType font file at <paramref name="path"/> loaded into the document (FPDFText_LoadFont, embedded; as a CID
+    /// font with <paramref name="cid"/>), once for the document; zero when PDFium can't load it. Closed with the document.
+    /// </summary>
+    internal IntPtr LoadFont(string path, bool cid)
+    {
+        string key = (cid ? "cid:" : "simple:") + path;
+        if (!_fonts.TryGetValue(key, out IntPtr font))
+        {
+            byte[] data = File.ReadAllBytes(path);
+            font = _fonts[key] = Pdfium.FPDFText_LoadFont(Handle, data, (uint)data.Length, FontTrueType, cid ? 1 : 0);
+        }
+        return font;
+    }
+
     internal void ThrowIfDisposed()
     {
         if (IsDisposed)
@@ -239,6 +256,14 @@ public class PdfDocument : IDisposable
             }
             Pages.CloseAll();
             FormFill?.Detach();
+            foreach (IntPtr font in _fonts.Values)
+            {
+                if (font != IntPtr.Zero)
+                {
+                    Pdfium.FPDFFont_Close(font);
+                }
+            }
+            _fonts.Clear();
             Pdfium.FPDF_CloseDocument(Handle);
             Handle = IntPtr.Zero;
             if (_data != IntPtr.Zero)

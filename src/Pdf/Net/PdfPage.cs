@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
+using System.Linq;
 using PDFConverter.Pdf.Enums;
 using PDFConverter.Pdf.Net.Exceptions;
 
@@ -186,15 +188,21 @@ public class PdfPage : IDisposable
     }
 
     /// <summary>
-    /// Writes <paramref name="text"/> on the page in one of the 14 standard fonts (Helvetica unless
-    /// <paramref name="font"/> names another, e.g. "Helvetica-Bold"), its baseline starting at (x, y) in page points,
-    /// and writes the page's content stream again.
+    /// Writes <paramref name="text"/> on the page, its baseline starting at (x, y) in page points, and writes the page's
+    /// content stream again. The font is the installed file of <paramref name="fontFamily"/> in that style
+    /// (<see cref="InstalledFonts"/>), embedded as TrueType, as a CID font when the text goes beyond Latin-1; where the
+    /// family is not installed (or not given) it is the standard Helvetica in that style.
     /// </summary>
-    public void AddText(string text, float x, float y, float fontSize, FS_COLOR color, string font = "Helvetica")
+    public void AddText(string text, float x, float y, float fontSize, FS_COLOR color, string fontFamily = null, bool bold = false, bool italic = false)
     {
         lock (PdfCommon.SyncRoot)
         {
-            IntPtr obj = Pdfium.FPDFPageObj_NewTextObj(Document.Handle, font, fontSize);
+            string file = InstalledFonts.Find(fontFamily, bold, italic);
+            IntPtr font = file == null ? IntPtr.Zero : Document.LoadFont(file, text.Any(c => c > 0xFF));
+            string standard = "Helvetica" + (bold ? (italic ? "-BoldOblique" : "-Bold") : italic ? "-Oblique" : string.Empty);
+            IntPtr obj = font != IntPtr.Zero
+                ? Pdfium.FPDFPageObj_CreateTextObj(Document.Handle, font, fontSize)
+                : Pdfium.FPDFPageObj_NewTextObj(Document.Handle, standard, fontSize);
             Pdfium.FPDFText_SetText(obj, text);
             Pdfium.FPDFPageObj_SetFillColor(obj, (uint)color.R, (uint)color.G, (uint)color.B, (uint)color.A);
             Pdfium.FPDFPageObj_Transform(obj, 1, 0, 0, 1, x, y);
@@ -205,35 +213,53 @@ public class PdfPage : IDisposable
 
     /// <summary>
     /// Replaces <paramref name="count"/> characters of the page text from <paramref name="index"/> with
-    /// <paramref name="replacement"/> in the text object that holds them, and writes the content stream again. False
-    /// when the characters are not all in one text object.
+    /// <paramref name="replacement"/>, and writes the content stream again: the text object that holds the first
+    /// character gets the replacement in their place, the others that hold some of them (a selection over several text
+    /// objects of a line or paragraph) lose those characters. False when the range goes past the page text, its first
+    /// character is in no text object, or an object's text does not read as the page text.
     /// </summary>
     public bool ReplaceText(int index, int count, string replacement)
     {
         lock (PdfCommon.SyncRoot)
         {
             IntPtr textPage = Text.Handle;
-            IntPtr obj = Pdfium.FPDFText_GetTextObject(textPage, index);
-            if (obj == IntPtr.Zero || Pdfium.FPDFText_GetTextObject(textPage, index + count - 1) != obj)
+            if (index + count > Text.CountChars || Pdfium.FPDFText_GetTextObject(textPage, index) == IntPtr.Zero)
             {
                 return false;
             }
-            int start = index;
-            while (start > 0 && Pdfium.FPDFText_GetTextObject(textPage, start - 1) == obj)
+            var edits = new List<KeyValuePair<IntPtr, string>>();
+            for (int i = index, end; i < index + count; i = end)
             {
-                start--;
+                IntPtr obj = Pdfium.FPDFText_GetTextObject(textPage, i);
+                end = i + 1;
+                while (end < index + count && Pdfium.FPDFText_GetTextObject(textPage, end) == obj)
+                {
+                    end++;
+                }
+                if (obj == IntPtr.Zero)
+                {
+                    continue;   // a space or line break PDFium adds between text objects
+                }
+                int start = i;
+                while (start > 0 && Pdfium.FPDFText_GetTextObject(textPage, start - 1) == obj)
+                {
+                    start--;
+                }
+                int length = (int)(ulong)Pdfium.FPDFTextObj_GetText(obj, textPage, null, UIntPtr.Zero);
+                var buffer = new byte[length];
+                Pdfium.FPDFTextObj_GetText(obj, textPage, buffer, (UIntPtr)(uint)length);
+                string text = System.Text.Encoding.Unicode.GetString(buffer, 0, Math.Max(0, length - 2));
+                string before = Text.GetText(start, i - start);
+                if (!text.StartsWith(before, StringComparison.Ordinal) || text.Length < before.Length + end - i)
+                {
+                    return false;
+                }
+                edits.Add(new KeyValuePair<IntPtr, string>(obj, before + (edits.Count == 0 ? replacement : string.Empty) + text.Substring(before.Length + end - i)));
             }
-            string whole = Text.GetText(start, index - start + count);
-            int length = (int)(ulong)Pdfium.FPDFTextObj_GetText(obj, textPage, null, UIntPtr.Zero);
-            var buffer = new byte[length];
-            Pdfium.FPDFTextObj_GetText(obj, textPage, buffer, (UIntPtr)(uint)length);
-            string text = System.Text.Encoding.Unicode.GetString(buffer, 0, Math.Max(0, length - 2));
-            string before = whole.Substring(0, index - start);
-            if (!text.StartsWith(before, StringComparison.Ordinal) || text.Length < before.Length + count)
+            foreach (var edit in edits)
             {
-                return false;
+                Pdfium.FPDFText_SetText(edit.Key, edit.Value);
             }
-            Pdfium.FPDFText_SetText(obj, before + replacement + text.Substring(before.Length + count));
             GenerateContent();
             return true;
         }

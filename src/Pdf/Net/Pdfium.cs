@@ -107,6 +107,9 @@ internal static class Pdfium
     [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFImageObj_SetBitmap(IntPtr pages, int count, IntPtr imageObject, IntPtr bitmap);
     [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFPageObj_NewTextObj(IntPtr document, [MarshalAs(UnmanagedType.LPStr)] string font, float fontSize);
     [DllImport(Lib, CallingConvention = Conv, CharSet = CharSet.Unicode)] public static extern int FPDFText_SetText(IntPtr textObject, string text);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFText_LoadFont(IntPtr document, byte[] data, uint size, int fontType, int cid);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFPageObj_CreateTextObj(IntPtr document, IntPtr font, float fontSize);
+    [DllImport(Lib, CallingConvention = Conv)] public static extern void FPDFFont_Close(IntPtr font);
     [DllImport(Lib, CallingConvention = Conv)] public static extern IntPtr FPDFText_GetTextObject(IntPtr textPage, int index);
     [DllImport(Lib, CallingConvention = Conv)] public static extern UIntPtr FPDFTextObj_GetText(IntPtr textObject, IntPtr textPage, byte[] buffer, UIntPtr length);
     [DllImport(Lib, CallingConvention = Conv)] public static extern int FPDFText_GetCharIndexAtPos(IntPtr textPage, double x, double y, double xTolerance, double yTolerance);
