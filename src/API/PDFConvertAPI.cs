@@ -14,7 +14,7 @@ namespace PDFConverter.API
 {
     /// <summary>
     /// 文档转换API (Office/OFD/CAD/HTML to PDF at doc2pdf, PDF to Word/Excel/PPT/TXT at pdf2doc):
-    /// uploads the input to Qiniu, asks the conversion service at ConvertURL to convert the uploaded
+    /// uploads the input to Qiniu (APIHelp.UpdateToQiNiuCloud), asks the conversion service at ConvertURL to convert the uploaded
     /// file (src = its link, type = Arg_Type), polls the task by its token until it ends, and
     /// downloads the result as "&lt;name&gt;.&lt;OutPutExtension&gt;" (numbered when taken) into the
     /// save folder. Convert returns at once; the task runs on a pool thread, which raises the events.
@@ -93,8 +93,10 @@ namespace PDFConverter.API
             string fileUrl;
             try
             {
-                //上传文件
-                fileUrl = UploadToQiniu(uploadFilePath);
+                //上传文件: the link comes back escaped for the query
+                fileUrl = APIHelp.UpdateToQiNiuCloud(uploadFilePath == PDFConvertArg.FileFullPath
+                    ? PDFConvertArg
+                    : new PDFConvertArg { FileFullPath = uploadFilePath, ConvertType = PDFConvertArg.ConvertType });
             }
             finally
             {
@@ -108,7 +110,7 @@ namespace PDFConverter.API
             //提交转换
             var param = new NameValueCollection
             {
-                { "src", Uri.EscapeDataString(fileUrl) },
+                { "src", fileUrl },
                 { "type", PDFConvertArg.Arg_Type },
             };
             BaiduAPIHelepr.PdfMsg msg = Request(param);
@@ -149,26 +151,6 @@ namespace PDFConverter.API
         private static string FailedReason(string serviceMessage)
         {
             return string.IsNullOrEmpty(serviceMessage) ? ConvertFailedReason : ConvertFailedReason + ": " + serviceMessage;
-        }
-
-        /// <summary>
-        /// Uploads into the conversion bucket (kept one day) under a random key with the file's
-        /// extension and returns the link to it, or null when the upload fails.
-        /// </summary>
-        private static string UploadToQiniu(string filePath)
-        {
-            try
-            {
-                var storage = new ConvertFileStorage();
-                string key = storage.GetKey() + Path.GetExtension(filePath);
-                string uploadResult = storage.AsyncUploadFile(storage.GetToken(), key, filePath).Result;
-                var uploadMsg = JsonConvert.DeserializeObject<BaiduAPIHelepr.UploadMsgModel>(uploadResult);
-                return storage.GetAecsssUrl(uploadMsg.key);
-            }
-            catch (Exception)
-            {
-                return null;
-            }
         }
 
         /// <summary>
@@ -219,25 +201,6 @@ namespace PDFConverter.API
                     File.Delete(targetPath);
                 }
                 return false;
-            }
-        }
-
-        /// <summary>
-        /// The Qiniu bucket the conversion inputs go to, as QiniuManage uploads them (kept one day)
-        /// but without its analytics report.
-        /// </summary>
-        private sealed class ConvertFileStorage : QiniuBase
-        {
-            public override int _DeleteAfterDays => 1;
-
-            public override Task<string> AsyncUploadFile(string FileName, ConvertType convertType, FileUploadProgressHandler progress = null)
-            {
-                throw new NotSupportedException();
-            }
-
-            public override Task<string> AsyncUploadFile(string FileName, ConvertType convertType, string failedReason, FileUploadProgressHandler progress = null)
-            {
-                throw new NotSupportedException();
             }
         }
     }

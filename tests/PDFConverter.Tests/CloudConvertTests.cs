@@ -27,6 +27,12 @@ namespace PDFConverter.Tests
         public CloudConvertTests()
         {
             _server.Start(0);
+            // The upload goes through the main view model's Qiniu manager, as in the program once its
+            // main window has created the locator.
+            if (PDFConverter.ViewModels.ViewModelLocator.Instance == null)
+            {
+                new PDFConverter.ViewModels.ViewModelLocator();
+            }
             WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + _server.Port);
         }
 
