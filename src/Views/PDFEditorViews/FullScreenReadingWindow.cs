@@ -10,7 +10,7 @@ namespace PDFConverter.Views.PDFEditorViews;
 /// move the editor's view model. It closes on Escape, on the close button or on an
 /// ExitSlideshowArgs message.
 /// </summary>
-public class FullScreenReadingWindow : System.Windows.Window, System.Windows.Markup.IComponentConnector
+public partial class FullScreenReadingWindow : System.Windows.Window
 {
 
     private PDFConverter.ViewModels.PDFDoc.PdfDocumentEditorViewModel? newViewModel;
@@ -21,9 +21,6 @@ public class FullScreenReadingWindow : System.Windows.Window, System.Windows.Mar
     /// </summary>
     private const double DpiPercent = 96.0;
 
-    internal HandyControl.Controls.ScrollViewer content;
-    internal PDFConverter.Pdf.Wpf.Controls.PdfEditor pdfEditor1;
-    private bool _contentLoaded;
 
     /// <summary>
     /// Offsets are fractions of the scroll extent, so 0.25 means a quarter of the way along. They
@@ -202,48 +199,6 @@ public class FullScreenReadingWindow : System.Windows.Window, System.Windows.Mar
         if (e.KeyStates == System.Windows.Input.Keyboard.GetKeyStates(System.Windows.Input.Key.Escape))
         {
             this.Close();
-        }
-    }
-
-    /// <summary>
-    /// InitializeComponent
-    /// </summary>
-    [System.Diagnostics.DebuggerNonUserCodeAttribute, System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "10.0.12.0")]
-    public void InitializeComponent()
-    {
-        if (this._contentLoaded == true) return;
-        this._contentLoaded = true;
-        System.Uri resourceLocator = new System.Uri("/PDFConverter;V5.16.21.0;component/views/pdfeditorviews/fullscreenreadingwindow.xaml", System.UriKind.Relative);
-        System.Windows.Application.LoadComponent(this, resourceLocator);
-    }
-
-    [System.Diagnostics.DebuggerNonUserCodeAttribute, System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "10.0.12.0")]
-    internal System.Delegate _CreateDelegate(System.Type delegateType, string handler)
-    {
-        return System.Delegate.CreateDelegate(delegateType, this, handler);
-    }
-
-    [System.Diagnostics.DebuggerNonUserCodeAttribute, System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "10.0.12.0")]
-    [System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-    void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-    {
-        switch (connectionId)
-        {
-            case 1:
-                ((FullScreenReadingWindow)target).KeyDown += this.MainWindows_Keydown;
-                return;
-            case 2:
-                content = (HandyControl.Controls.ScrollViewer)target;
-                return;
-            case 3:
-                pdfEditor1 = (PDFConverter.Pdf.Wpf.Controls.PdfEditor)target;
-                return;
-            case 4:
-                ((System.Windows.Controls.Button)target).Click += this.Close_Click;
-                return;
-            default:
-                this._contentLoaded = true;
-                return;
         }
     }
 }
